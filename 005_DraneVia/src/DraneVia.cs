@@ -34,11 +34,19 @@ namespace DraneVia
     using System.IO;
     using System.Runtime.ExceptionServices;
     using System.Runtime.InteropServices;
+    using System.Collections;
+    using System.Collections.Generic;
     using System.Threading;
+    using CoreAudioApi;
     using Microsoft.Win32;
 
     public partial class SoundRecorder : IDisposable
     {
+        /// <summary>
+        /// Where a recording goes; TestOfTheDay reads it back from there.
+        /// </summary>
+        public const string RecordingFileName = "C:\\Temp\\capturedRecording.wav";
+
         private Thread _recordingThread;
         private Mutex _recordingMutex;
         private bool _allowRecording;
@@ -106,7 +114,7 @@ namespace DraneVia
         public void TestOfTheDay(int testNum)
         {
             ReadWav("C:\\Temp\\audacitySine.wav");
-            ReadWav("C:\\Temp\\capturedRecording.wav");
+            ReadWav(RecordingFileName);
         }
 
         public void TestOfTheDay()
@@ -158,6 +166,83 @@ namespace DraneVia
             }
         }
 
+        /// <summary>
+        /// The capture thread: opens the default capture endpoint's stream, reads it until
+        /// recording is no longer allowed and, unless the session is stream-only, writes what it
+        /// captured to RecordingFileName as a WAV file.
+        /// </summary>
+        private static unsafe void StartEngine(object recorder)
+        {
+            SoundRecorder self = (SoundRecorder)recorder;
+            MMDevice device = new MMDeviceEnumerator().GetDefaultAudioEndpoint(EDataFlow.eCapture, ERole.eConsole);
+            ushort numChannels = (ushort)device.AudioEndpointVolume.Channels.Count;
+            byte[] format = new byte[40];
+            fixed (byte* pFormat = format)
+            {
+                if (!MicBoostController.PopulateWfe((tWAVEFORMATEX*)pFormat, 16, 48000, numChannels))
+                {
+                    return;
+                }
+                // The WAVEFORMATEXTENSIBLE tail: valid bits, channel mask and KSDATAFORMAT_SUBTYPE_PCM.
+                *(ushort*)(pFormat + 18) = 16;
+                *(int*)(pFormat + 20) = (1 << numChannels) - 1;
+                new Guid("00000001-0000-0010-8000-00aa00389b71").ToByteArray().CopyTo(format, 24);
+            }
+
+            self.SetRecordingState(true);
+            BinaryWriter wav = null;
+            if (!self._streamOnly)
+            {
+                string folder = Path.GetDirectoryName(RecordingFileName);
+                if (folder.Length > 0)
+                {
+                    Directory.CreateDirectory(folder);
+                }
+                wav = new BinaryWriter(File.Create(RecordingFileName));
+                wav.Write(new byte[] { (byte)'R', (byte)'I', (byte)'F', (byte)'F', 0, 0, 0, 0, (byte)'W', (byte)'A', (byte)'V', (byte)'E', (byte)'f', (byte)'m', (byte)'t', (byte)' ' });
+                wav.Write(format.Length);
+                wav.Write(format);
+                wav.Write(new byte[] { (byte)'d', (byte)'a', (byte)'t', (byte)'a', 0, 0, 0, 0 });
+            }
+
+            int dataBytes = 0;
+            short[] buffer = new short[4800 * numChannels];
+            using (AudioCaptureStream stream = device.OpenCaptureStream(48000, numChannels))
+            {
+                while (self.IsRecordingAllowed())
+                {
+                    int count = stream.Read(buffer);
+                    if (wav != null)
+                    {
+                        for (int i = 0; i < count; i++)
+                        {
+                            wav.Write(buffer[i]);
+                        }
+                        dataBytes += count * 2;
+                    }
+                    Thread.Sleep(10);
+                }
+            }
+
+            if (wav != null)
+            {
+                wav.Seek(4, SeekOrigin.Begin);
+                wav.Write(20 + format.Length + dataBytes);
+                wav.Seek(24 + format.Length, SeekOrigin.Begin);
+                wav.Write(dataBytes);
+                wav.Close();
+            }
+            self.SetRecordingState(false);
+        }
+
+        private bool IsRecordingAllowed()
+        {
+            _recordingMutex.WaitOne();
+            bool allowed = _allowRecording;
+            _recordingMutex.ReleaseMutex();
+            return allowed;
+        }
+
         protected void SetRecordingState([MarshalAs(UnmanagedType.U1)] bool bRecording)
         {
             _recordingMutex.WaitOne();
@@ -206,5 +291,111 @@ namespace DraneVia
                 _disposed = true;
             }
         }
+    }
+
+    public partial class MicBoostController
+    {
+        private const int E_NOTFOUND = unchecked((int)0x80070490);
+
+        /// <summary>
+        /// COM is initialized here for the constructing thread; ReleaseNative balances it.
+        /// </summary>
+        public unsafe MicBoostController()
+        {
+            m_registeredMicBoostDevices = new List<MMDevice>();
+            m_registeredMicBoostIParts = new ArrayList();
+            Module1.CoInitializeEx(null, 2u); // COINIT_APARTMENTTHREADED
+            m_pEPVolEvents = (CAudioEndpointVolumeCallback*)Marshal.AllocHGlobal(sizeof(CAudioEndpointVolumeCallback));
+            m_pEPVolEvents->controller = GCHandle.ToIntPtr(GCHandle.Alloc(this, GCHandleType.Weak));
+        }
+
+        public unsafe int GetCurrentMicBoostLevel(string deviceId, float* pBoostLevel)
+        {
+            MMDevice device = new MMDeviceEnumerator().GetDevice(deviceId);
+            AudioVolumeLevel boost = device == null ? null : device.MicrophoneBoost;
+            if (boost == null)
+            {
+                return E_NOTFOUND;
+            }
+            *pBoostLevel = boost.LevelDb;
+            return 0;
+        }
+
+        /// <summary>
+        /// Succeeds with min = max = 0 for a device that has no boost part.
+        /// </summary>
+        public unsafe int GetMicBoostLevelRange(MMDevice theDevice, float* pMinLevelDb, float* pMaxLevelDb, float* pStepDb)
+        {
+            AudioVolumeLevel boost = theDevice.MicrophoneBoost;
+            *pMinLevelDb = boost == null ? 0.0f : boost.MinLevelDb;
+            *pMaxLevelDb = boost == null ? 0.0f : boost.MaxLevelDb;
+            *pStepDb = boost == null ? 0.0f : boost.StepDb;
+            return 0;
+        }
+
+        public int SetMicBoostLevel(MMDevice theDevice, float levelDb)
+        {
+            AudioVolumeLevel boost = theDevice.MicrophoneBoost;
+            if (boost == null)
+            {
+                return E_NOTFOUND;
+            }
+            boost.SetLevel(levelDb, Guid.Empty);
+            return 0;
+        }
+
+        /// <summary>
+        /// Makes the endpoint the default for the role (IPolicyConfig::SetDefaultEndpoint).
+        /// </summary>
+        public int SetDefaultDevice(MMDevice theDevice, ERole role)
+        {
+            AudioHost.SetDefault(theDevice.ID, role);
+            return 0;
+        }
+
+        public unsafe int RegisterMicBoostLevelNotifications(MMDevice theDevice)
+        {
+            AudioVolumeLevel boost = theDevice.MicrophoneBoost;
+            if (boost == null)
+            {
+                return E_NOTFOUND;
+            }
+            IPart* pBoost = (IPart*)Marshal.AllocHGlobal(sizeof(IPart));
+            pBoost->part = GCHandle.ToIntPtr(GCHandle.Alloc(boost));
+            boost.OnControlChange += OnBoostControlChange;
+            m_registeredMicBoostDevices.Add(theDevice);
+            m_registeredMicBoostIParts.Add(new BoostCoupler(theDevice, pBoost));
+            return 0;
+        }
+
+        public unsafe int UnregisterMicBoostLevelNotifications(MMDevice theDevice)
+        {
+            foreach (BoostCoupler coupler in m_registeredMicBoostIParts)
+            {
+                if (coupler.IsMatch(theDevice))
+                {
+                    GCHandle part = GCHandle.FromIntPtr(coupler._pBoost->part);
+                    ((AudioVolumeLevel)part.Target).OnControlChange -= OnBoostControlChange;
+                    part.Free();
+                    Module1.delete(coupler._pBoost);
+                    m_registeredMicBoostIParts.Remove(coupler);
+                    RemoveRegisteredBoostDevice(theDevice);
+                    return 0;
+                }
+            }
+            return E_NOTFOUND;
+        }
+
+        private void OnBoostControlChange(uint dwSenderProcessId, Guid guidEventContext)
+        {
+            raise_OnAudioEndpointPropertyChanged(dwSenderProcessId, guidEventContext);
+        }
+    }
+
+    /// <summary>
+    /// The mic boost and default device controller under the name the program uses.
+    /// </summary>
+    public class Lspp : MicBoostController
+    {
     }
 }

@@ -127,7 +127,7 @@ namespace DraneVia
         /// false return the struct is already partly filled.
         /// </summary>
         [return: MarshalAs(UnmanagedType.U1)]
-        protected unsafe bool PopulateWfe(tWAVEFORMATEX* pWfe, ushort numBitsPerSample, uint samplesPerSecond, ushort numChannels)
+        protected internal static unsafe bool PopulateWfe(tWAVEFORMATEX* pWfe, ushort numBitsPerSample, uint samplesPerSecond, ushort numChannels)
         {
             byte* pBytes = (byte*)pWfe;
 
@@ -233,7 +233,7 @@ namespace DraneVia
             {
                 // Notifications are unregistered before ReleaseNative destroys the callback and
                 // uninitializes COM.
-                for (int i = 0; i < m_registeredMicBoostDevices.Count; i++)
+                for (int i = m_registeredMicBoostDevices.Count - 1; i >= 0; i--)
                 {
                     UnregisterMicBoostLevelNotifications(m_registeredMicBoostDevices[i]);
                 }

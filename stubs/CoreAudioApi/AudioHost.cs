@@ -142,7 +142,9 @@ namespace CoreAudioApi
         public readonly EDataFlow Flow;
         public EDeviceState State;
         public readonly float[] Peaks;
+        public readonly float Signal;
         public readonly AudioEndpointVolume Volume;
+        public readonly AudioVolumeLevel Boost;
 
         public Endpoint(XmlElement e)
         {
@@ -157,7 +159,12 @@ namespace CoreAudioApi
             {
                 Peaks[i] = Number(e, "peak", 0);
             }
+            Signal = Number(e, "signal", 0);
             Volume = new AudioEndpointVolume(channels, Number(e, "volume", 1), e.GetAttribute("mute") == "true");
+            if (e.HasAttribute("boost"))
+            {
+                Boost = new AudioVolumeLevel(Number(e, "boost", 0), Number(e, "boostMin", 0), Number(e, "boostMax", 0), Number(e, "boostStep", 0));
+            }
         }
 
         internal static float Number(XmlElement e, string name, float missing)

@@ -51,6 +51,19 @@ namespace CoreAudioApi
         {
             get { return new AudioMeterInformation(_endpoint.Peaks); }
         }
+
+        /// <summary>
+        /// The microphone boost part of the endpoint's topology; null where it has none.
+        /// </summary>
+        public AudioVolumeLevel MicrophoneBoost
+        {
+            get { return _endpoint.Boost; }
+        }
+
+        public AudioCaptureStream OpenCaptureStream(uint sampleRate, int channels)
+        {
+            return new AudioCaptureStream(_endpoint, sampleRate, channels);
+        }
     }
 
     public class AudioVolumeNotificationData

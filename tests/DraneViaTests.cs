@@ -1,0 +1,163 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using CoreAudioApi;
+using DraneVia;
+using Xunit;
+
+namespace ClapTests
+{
+    [Collection("Registry")]
+    public class DraneViaTests
+    {
+        private const string Speakers = "{0.0.0.00000000}.{6a7d3c1e-21b4-4f3a-9c55-0d1e2f3a4b01}";
+        private const string Hdmi = "{0.0.0.00000000}.{6a7d3c1e-21b4-4f3a-9c55-0d1e2f3a4b04}";
+        private const string Microphone = "{0.0.1.00000000}.{6a7d3c1e-21b4-4f3a-9c55-0d1e2f3a4b02}";
+        private const string UsbMicrophone = "{0.0.1.00000000}.{6a7d3c1e-21b4-4f3a-9c55-0d1e2f3a4b05}";
+
+        [Fact]
+        public void SetDefaultDeviceChangesTheDefaultAndNotifies()
+        {
+            AudioHost.Reset();
+            MMDeviceEnumerator en = new MMDeviceEnumerator();
+            List<EDataFlow> changes = new List<EDataFlow>();
+            en.OnDefaultDeviceChangedNotification += data => changes.Add(data.DataFlow);
+            using (Lspp lspp = new Lspp())
+            {
+                Assert.Equal(0, lspp.SetDefaultDevice(en.GetDevice(Hdmi), ERole.eMultimedia));
+            }
+            Assert.Equal(Hdmi, en.GetDefaultAudioEndpoint(EDataFlow.eRender, ERole.eMultimedia).ID);
+            Assert.Equal(Speakers, en.GetDefaultAudioEndpoint(EDataFlow.eRender, ERole.eConsole).ID);
+            Assert.Equal(EDataFlow.eRender, Assert.Single(changes));
+        }
+
+        [Fact]
+        public unsafe void ReadsAndSetsTheMicBoostOnItsStepGrid()
+        {
+            AudioHost.Reset();
+            MMDeviceEnumerator en = new MMDeviceEnumerator();
+            MMDevice mic = en.GetDevice(Microphone);
+            float min, max, step, level;
+            using (Lspp lspp = new Lspp())
+            {
+                Assert.Equal(0, lspp.GetMicBoostLevelRange(mic, &min, &max, &step));
+                Assert.Equal(new[] { 0f, 30f, 10f }, new[] { min, max, step });
+                Assert.Equal(0, lspp.SetMicBoostLevel(mic, 18f));
+                Assert.Equal(0, lspp.GetCurrentMicBoostLevel(en.GetDevice(Microphone), &level));
+                Assert.Equal(20f, level);
+
+                MMDevice usb = en.GetDevice(UsbMicrophone);
+                Assert.Equal(0, lspp.GetMicBoostLevelRange(usb, &min, &max, &step));
+                Assert.Equal(new[] { 0f, 0f }, new[] { min, max });
+                Assert.NotEqual(0, lspp.SetMicBoostLevel(usb, 10f));
+                Assert.NotEqual(0, lspp.GetCurrentMicBoostLevel((MMDevice)null, &level));
+            }
+        }
+
+        [Fact]
+        public void RegisteredDevicesReportBoostChangesUntilUnregistered()
+        {
+            AudioHost.Reset();
+            MMDeviceEnumerator en = new MMDeviceEnumerator();
+            List<object> contexts = new List<object>();
+            using (Lspp lspp = new Lspp())
+            {
+                lspp.OnAudioEndpointPropertyChanged += (pid, context) => contexts.Add(context);
+                Assert.False(lspp.IsDeviceRegistered(en.GetDevice(Microphone)));
+                Assert.Equal(0, lspp.RegisterMicBoostLevelNotifications(en.GetDevice(Microphone)));
+                Assert.True(lspp.IsDeviceRegistered(en.GetDevice(Microphone)));
+
+                // The user changes the boost in Windows' own sound settings.
+                Guid settings = Guid.NewGuid();
+                en.GetDevice(Microphone).MicrophoneBoost.SetLevel(30f, settings);
+                Assert.Equal(new object[] { settings }, contexts);
+
+                Assert.Equal(0, lspp.UnregisterMicBoostLevelNotifications(en.GetDevice(Microphone)));
+                Assert.False(lspp.IsDeviceRegistered(en.GetDevice(Microphone)));
+                en.GetDevice(Microphone).MicrophoneBoost.SetLevel(0f, settings);
+                Assert.Single(contexts);
+            }
+        }
+
+        [Fact]
+        public void AStreamOnlySessionMovesTheCaptureMeterAndWritesNoFile()
+        {
+            AudioHost.Reset();
+            File.Delete(SoundRecorder.RecordingFileName);
+            MMDevice mic = new MMDeviceEnumerator().GetDevice(Microphone);
+            Assert.Equal(0f, mic.AudioMeterInformation.MasterPeakValue);
+            using (SoundRecorder recorder = new SoundRecorder())
+            {
+                recorder.StartRecording(false, true);
+                Assert.True(WaitFor(() => mic.AudioMeterInformation.MasterPeakValue > 0.4f));
+                Assert.True(recorder.IsRecording());
+                recorder.StopRecording();
+                Assert.True(WaitFor(() => mic.AudioMeterInformation.MasterPeakValue == 0f));
+            }
+            Assert.False(File.Exists(SoundRecorder.RecordingFileName));
+        }
+
+        [Fact]
+        public void ARecordingWritesTheCapturedSamplesToAWavFile()
+        {
+            AudioHost.Reset();
+            File.Delete(SoundRecorder.RecordingFileName);
+            MMDevice mic = new MMDeviceEnumerator().GetDevice(Microphone);
+            using (SoundRecorder recorder = new SoundRecorder())
+            {
+                recorder.StartRecording(false, false);
+                Assert.True(WaitFor(() => mic.AudioMeterInformation.MasterPeakValue > 0f));
+                Thread.Sleep(100);
+                recorder.StopRecording();
+                Assert.True(WaitFor(() => mic.AudioMeterInformation.MasterPeakValue == 0f));
+            }
+            byte[] wav = null;
+            Assert.True(WaitFor(() =>
+            {
+                try { wav = File.ReadAllBytes(SoundRecorder.RecordingFileName); } catch (IOException) { return false; }
+                return wav.Length > 68 && BitConverter.ToInt32(wav, 4) == wav.Length - 8;
+            }));
+            Assert.Equal("RIFF", System.Text.Encoding.ASCII.GetString(wav, 0, 4));
+            Assert.Equal(0xFFFE, BitConverter.ToUInt16(wav, 20));
+            Assert.Equal(2, BitConverter.ToUInt16(wav, 22));
+            Assert.Equal(48000, BitConverter.ToInt32(wav, 24));
+            Assert.Equal("data", System.Text.Encoding.ASCII.GetString(wav, 60, 4));
+            int dataBytes = BitConverter.ToInt32(wav, 64);
+            Assert.Equal(wav.Length - 68, dataBytes);
+            short peak = 0;
+            for (int i = 68; i < wav.Length; i += 2)
+            {
+                peak = Math.Max(peak, Math.Abs(BitConverter.ToInt16(wav, i)));
+            }
+            Assert.InRange(peak, 16000, 16400);
+            File.Delete(SoundRecorder.RecordingFileName);
+        }
+
+        [Fact]
+        public void AcceptsTheFourSampleRates()
+        {
+            using (Lspp lspp = new Lspp())
+            {
+                Assert.True(lspp.IsValidSampleRate(44100));
+                Assert.True(lspp.IsValidSampleRate(192000));
+                Assert.False(lspp.IsValidSampleRate(22050));
+            }
+        }
+
+        private static bool WaitFor(Func<bool> condition)
+        {
+            Stopwatch clock = Stopwatch.StartNew();
+            while (!condition())
+            {
+                if (clock.ElapsedMilliseconds > 3000)
+                {
+                    return false;
+                }
+                Thread.Sleep(10);
+            }
+            return true;
+        }
+    }
+}
