@@ -1,9 +1,6 @@
 using System;
-using DalleRel;
 using Microsoft.Win32;
-using QuamenoAudioControl;
 using TelneRia;
-using FenvaTor;
 using CoreAudioApi;
 using System.ComponentModel;
 

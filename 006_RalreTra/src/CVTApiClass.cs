@@ -1,10 +1,7 @@
 using System;
-using DalleRel;
 using System.Linq;
 using Microsoft.Win32;
-using QuamenoAudioControl;
 using TelneRia;
-using FenvaTor;
 using CoreAudioApi;
 using System.ComponentModel;
 using System.Windows;

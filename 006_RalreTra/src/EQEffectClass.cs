@@ -61,7 +61,7 @@ namespace RalreTra
 
 	    public EQBandsClass EQBands {
 		    get { return _EQBands;}
-		    set { _EQBands = value; OnPropertyChanged("EQBandsClass");}
+		    set { _EQBands = value; OnPropertyChanged("EQBands");}
 	    }
 
 	    public ObservableCollection<string> PresetNames {

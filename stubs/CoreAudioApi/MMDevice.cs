@@ -24,6 +24,11 @@ namespace CoreAudioApi
             get { return _endpoint.Flow; }
         }
 
+        public string FriendlyName
+        {
+            get { return _endpoint.Name; }
+        }
+
         public EDeviceState State
         {
             get { return _endpoint.State; }
@@ -110,6 +115,26 @@ namespace CoreAudioApi
         public AudioEndpointVolumeChannels Channels
         {
             get { return new AudioEndpointVolumeChannels(this, _channels.Length); }
+        }
+
+        public float MasterVolumeLevelScalar
+        {
+            get { return _master; }
+            set
+            {
+                _master = Math.Max(0f, Math.Min(1f, value));
+                Notify();
+            }
+        }
+
+        public bool Mute
+        {
+            get { return _mute; }
+            set
+            {
+                _mute = value;
+                Notify();
+            }
         }
 
         internal float GetChannel(int index)
