@@ -8,7 +8,7 @@ using System.Windows.Resources;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
 
-using Hardcodet.Wpf.TaskbarNotification;
+using H.NotifyIcon;
 
 using TelneRia;
 

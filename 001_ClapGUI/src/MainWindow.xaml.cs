@@ -20,7 +20,7 @@ using CoreAudioApi;
 using RalreTra;
 
 using WpfPageTransitions;
-using Hardcodet.Wpf.TaskbarNotification;
+using H.NotifyIcon;
 using System.Diagnostics;
 
 using System.Media;
@@ -157,6 +157,9 @@ namespace ClapGUI
 						Thickness navLEDMargin = NavLEDStackPanel.Margin;
 						navLEDMargin.Left = 100;
 						this.NavLEDStackPanel.Margin = navLEDMargin;
+						PageIndicatorLEDRectangle_Right.Visibility = Visibility.Collapsed;
+						NavigationLED_Effects.Visibility = Visibility.Collapsed;
+						EffectsNavTextBlock.Visibility = Visibility.Collapsed;
 					}
 					InitializePages(_allEndpoints.AnyEffects);
 					ShowPage(ClapDefines.Pages.Playback);
@@ -216,6 +219,7 @@ namespace ClapGUI
 
 		private void Window_SourceInitialized(object sender, EventArgs e)
 		{
+			HwndSource.FromHwnd(new WindowInteropHelper(this).Handle).AddHook(new HwndSourceHook(WndProc));
 		}
 
 
@@ -398,6 +402,8 @@ namespace ClapGUI
 			// NOTE: Menus appear on right-click by default
 			_taskbarIcon.DoubleClickCommand   = (ICommand)new DoubleClickHandler(this);
 			_taskbarIcon.TrayPopup              = (UIElement)new TrayIconPopupControl();
+			// The window hides itself before it loads, so the icon is made here.
+			_taskbarIcon.ForceCreate(false);
 		}
 
 		private static System.Drawing.Icon ConvertImage(BitmapImage bitmapImage)

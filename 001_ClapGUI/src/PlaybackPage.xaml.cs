@@ -152,6 +152,7 @@ namespace ClapGUI
             _mainWindow = mainWindow;
 
             _myRenderCVS = this.FindResource("myRenderCVS") as System.Windows.Data.CollectionViewSource;
+            _myRenderCVS.Source = AllEndpoints;
             _view = _myRenderCVS.View;
 
             // The enumerator lives in a field, so these handlers stay attached for the life of the

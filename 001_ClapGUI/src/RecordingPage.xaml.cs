@@ -11,7 +11,6 @@ using RalreTra;
 using TelneRia;
 using CoreAudioApi;
 using DraneVia;
-using DraneVia.Lspp;
 using RenviRel;
 
 
@@ -27,7 +26,7 @@ namespace ClapGUI
 		private MMDeviceEnumerator _mmDeviceEnumerator = new MMDeviceEnumerator();
         private DispatcherTimer _timex = null;
         private bool _disposed = false;
-		private SoundRecorder m_lsppStreamOnlyRecorder;
+		private DraneVia.SoundRecorder m_lsppStreamOnlyRecorder;
 		private bool _bIsCurrentDeviceActive = false;
 		private bool _bInitComplete = false;
 		private MainWindow _mainWindow;
@@ -50,6 +49,7 @@ namespace ClapGUI
 
 			_mainWindow = mainWindow;
 			_myCaptureCVS = this.FindResource("myCaptureCVS") as CollectionViewSource;
+			_myCaptureCVS.Source = AllEndpoints;
 			_view = _myCaptureCVS.View;
 
 			// Setup Device Enumeration Notification
@@ -166,7 +166,7 @@ namespace ClapGUI
 					// Because we may have removed the audio endpoint from the ObservableCollection
 					MMDeviceEnumerator mmDeviceEnumerator = new MMDeviceEnumerator();
                     MMDevice device = mmDeviceEnumerator.GetDevice(strDeviceId);
-                    if (device != null && device.DataFlow == EDataFlow.eRender)
+                    if (device != null && device.DataFlow == EDataFlow.eCapture)
                     {
                         ObservableCollection<AudioEndpoint> observableCapture = (ObservableCollection<AudioEndpoint>)_myCaptureCVS.Source;
                         // -1 means the device is not in the list; the out flag tells whether the

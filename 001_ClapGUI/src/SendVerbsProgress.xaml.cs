@@ -5,7 +5,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.ComponentModel;
 
-using Hardcodet.Wpf.TaskbarNotification;
+using H.NotifyIcon;
 
 using RalreTra;
 
