@@ -178,7 +178,7 @@ namespace ClapTests
         }
 
         [Fact]
-        public void WavesApiFollowsThePresetOfItsEndpoints()
+        public unsafe void WavesApiFollowsThePresetOfItsEndpoints()
         {
             AudioHost.Reset();
             MMDeviceEnumerator en = new MMDeviceEnumerator();
@@ -199,6 +199,9 @@ namespace ClapTests
             changes.Clear();
             api.UpdateParameter(speakers, eWavesParams.PARAM_BASS_ON, 1, false, false, 0, true, true, true, eWavesSubtypes.SUBTYPE_LEVELER_NORMAL);
             Assert.Contains(changes, c => c[0] == 1 && c[1] == 2);
+            double bassOn;
+            Assert.True(shell.WavesPreset_GetParameterTorritix(false, 6, &bassOn, 1, 2));
+            Assert.Equal(1.0, bassOn);
         }
     }
 }

@@ -174,7 +174,7 @@ namespace DraneVia
         private static unsafe void StartEngine(object recorder)
         {
             SoundRecorder self = (SoundRecorder)recorder;
-            MMDevice device = new MMDeviceEnumerator().GetDefaultAudioEndpoint(EDataFlow.eCapture, ERole.eConsole);
+            MMDevice device = new MMDeviceEnumerator().GetDefaultAudioEndpoint(EDataFlow.eCapture, ERole.eMultimedia);
             ushort numChannels = (ushort)device.AudioEndpointVolume.Channels.Count;
             byte[] format = new byte[40];
             fixed (byte* pFormat = format)
