@@ -12,10 +12,6 @@ namespace ClapTests
     [Collection("Registry")]
     public class DraneViaTests
     {
-        private const string Speakers = "{0.0.0.00000000}.{6a7d3c1e-21b4-4f3a-9c55-0d1e2f3a4b01}";
-        private const string Hdmi = "{0.0.0.00000000}.{6a7d3c1e-21b4-4f3a-9c55-0d1e2f3a4b04}";
-        private const string Microphone = "{0.0.1.00000000}.{6a7d3c1e-21b4-4f3a-9c55-0d1e2f3a4b02}";
-        private const string UsbMicrophone = "{0.0.1.00000000}.{6a7d3c1e-21b4-4f3a-9c55-0d1e2f3a4b05}";
 
         [Fact]
         public void SetDefaultDeviceChangesTheDefaultAndNotifies()
@@ -26,10 +22,10 @@ namespace ClapTests
             en.OnDefaultDeviceChangedNotification += data => changes.Add(data.DataFlow);
             using (Lspp lspp = new Lspp())
             {
-                Assert.Equal(0, lspp.SetDefaultDevice(en.GetDevice(Hdmi), ERole.eMultimedia));
+                Assert.Equal(0, lspp.SetDefaultDevice(en.GetDevice(Devices.Hdmi), ERole.eMultimedia));
             }
-            Assert.Equal(Hdmi, en.GetDefaultAudioEndpoint(EDataFlow.eRender, ERole.eMultimedia).ID);
-            Assert.Equal(Speakers, en.GetDefaultAudioEndpoint(EDataFlow.eRender, ERole.eConsole).ID);
+            Assert.Equal(Devices.Hdmi, en.GetDefaultAudioEndpoint(EDataFlow.eRender, ERole.eMultimedia).ID);
+            Assert.Equal(Devices.Speakers, en.GetDefaultAudioEndpoint(EDataFlow.eRender, ERole.eConsole).ID);
             Assert.Equal(EDataFlow.eRender, Assert.Single(changes));
         }
 
@@ -38,17 +34,17 @@ namespace ClapTests
         {
             AudioHost.Reset();
             MMDeviceEnumerator en = new MMDeviceEnumerator();
-            MMDevice mic = en.GetDevice(Microphone);
+            MMDevice mic = en.GetDevice(Devices.Microphone);
             float min, max, step, level;
             using (Lspp lspp = new Lspp())
             {
                 Assert.Equal(0, lspp.GetMicBoostLevelRange(mic, &min, &max, &step));
                 Assert.Equal(new[] { 0f, 30f, 10f }, new[] { min, max, step });
                 Assert.Equal(0, lspp.SetMicBoostLevel(mic, 18f));
-                Assert.Equal(0, lspp.GetCurrentMicBoostLevel(en.GetDevice(Microphone), &level));
+                Assert.Equal(0, lspp.GetCurrentMicBoostLevel(en.GetDevice(Devices.Microphone), &level));
                 Assert.Equal(20f, level);
 
-                MMDevice usb = en.GetDevice(UsbMicrophone);
+                MMDevice usb = en.GetDevice(Devices.UsbMicrophone);
                 Assert.Equal(0, lspp.GetMicBoostLevelRange(usb, &min, &max, &step));
                 Assert.Equal(new[] { 0f, 0f }, new[] { min, max });
                 Assert.NotEqual(0, lspp.SetMicBoostLevel(usb, 10f));
@@ -65,18 +61,18 @@ namespace ClapTests
             using (Lspp lspp = new Lspp())
             {
                 lspp.OnAudioEndpointPropertyChanged += (pid, context) => contexts.Add(context);
-                Assert.False(lspp.IsDeviceRegistered(en.GetDevice(Microphone)));
-                Assert.Equal(0, lspp.RegisterMicBoostLevelNotifications(en.GetDevice(Microphone)));
-                Assert.True(lspp.IsDeviceRegistered(en.GetDevice(Microphone)));
+                Assert.False(lspp.IsDeviceRegistered(en.GetDevice(Devices.Microphone)));
+                Assert.Equal(0, lspp.RegisterMicBoostLevelNotifications(en.GetDevice(Devices.Microphone)));
+                Assert.True(lspp.IsDeviceRegistered(en.GetDevice(Devices.Microphone)));
 
                 // The user changes the boost in Windows' own sound settings.
                 Guid settings = Guid.NewGuid();
-                en.GetDevice(Microphone).MicrophoneBoost.SetLevel(30f, settings);
+                en.GetDevice(Devices.Microphone).MicrophoneBoost.SetLevel(30f, settings);
                 Assert.Equal(new object[] { settings }, contexts);
 
-                Assert.Equal(0, lspp.UnregisterMicBoostLevelNotifications(en.GetDevice(Microphone)));
-                Assert.False(lspp.IsDeviceRegistered(en.GetDevice(Microphone)));
-                en.GetDevice(Microphone).MicrophoneBoost.SetLevel(0f, settings);
+                Assert.Equal(0, lspp.UnregisterMicBoostLevelNotifications(en.GetDevice(Devices.Microphone)));
+                Assert.False(lspp.IsDeviceRegistered(en.GetDevice(Devices.Microphone)));
+                en.GetDevice(Devices.Microphone).MicrophoneBoost.SetLevel(0f, settings);
                 Assert.Single(contexts);
             }
         }
@@ -86,7 +82,7 @@ namespace ClapTests
         {
             AudioHost.Reset();
             File.Delete(SoundRecorder.RecordingFileName);
-            MMDevice mic = new MMDeviceEnumerator().GetDevice(Microphone);
+            MMDevice mic = new MMDeviceEnumerator().GetDevice(Devices.Microphone);
             Assert.Equal(0f, mic.AudioMeterInformation.MasterPeakValue);
             using (SoundRecorder recorder = new SoundRecorder())
             {
@@ -104,7 +100,7 @@ namespace ClapTests
         {
             AudioHost.Reset();
             File.Delete(SoundRecorder.RecordingFileName);
-            MMDevice mic = new MMDeviceEnumerator().GetDevice(Microphone);
+            MMDevice mic = new MMDeviceEnumerator().GetDevice(Devices.Microphone);
             using (SoundRecorder recorder = new SoundRecorder())
             {
                 recorder.StartRecording(false, false);

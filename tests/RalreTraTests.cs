@@ -15,9 +15,6 @@ namespace ClapTests
     [Collection("Registry")]
     public class RalreTraTests
     {
-        private const string Speakers = "{0.0.0.00000000}.{6a7d3c1e-21b4-4f3a-9c55-0d1e2f3a4b01}";
-        private const string Microphone = "{0.0.1.00000000}.{6a7d3c1e-21b4-4f3a-9c55-0d1e2f3a4b02}";
-        private const string Headphones = "{0.0.0.00000000}.{6a7d3c1e-21b4-4f3a-9c55-0d1e2f3a4b03}";
         private const string MMDevices = @"SOFTWARE\Microsoft\Windows\CurrentVersion\MMDevices\Audio\";
         private const string Brinovel = @"Software\Brinovel";
 
@@ -83,11 +80,11 @@ namespace ClapTests
         {
             AudioEndpoints endpoints = new AudioEndpoints();
             Assert.Equal(2, endpoints.NumEndpoints);
-            Assert.NotNull(Endpoint(endpoints, Speakers));
-            Assert.NotNull(Endpoint(endpoints, Microphone));
+            Assert.NotNull(Endpoint(endpoints, Devices.Speakers));
+            Assert.NotNull(Endpoint(endpoints, Devices.Microphone));
             Assert.Equal(4210, endpoints.Codec);
             Assert.False(endpoints.AnyEffects);
-            Assert.Same(Endpoint(endpoints, Speakers), endpoints.GetDefaultDevice(EDataFlow.eRender));
+            Assert.Same(Endpoint(endpoints, Devices.Speakers), endpoints.GetDefaultDevice(EDataFlow.eRender));
             Assert.Equal("Speakers", endpoints.GetDefaultDevice(EDataFlow.eRender).ToString());
             Assert.NotNull(endpoints.JackRetask);
             Assert.NotNull(endpoints.SendVerbs);
@@ -95,21 +92,21 @@ namespace ClapTests
             MMDeviceEnumerator en = new MMDeviceEnumerator();
             ObservableCollection<AudioEndpoint> collection = endpoints;
             bool registered;
-            MMDevice microphone = en.GetDevice(Microphone);
-            Assert.Equal(endpoints.IndexOf(Endpoint(endpoints, Microphone)), AudioEndpoints.IsInCollection(ref microphone, ref collection, out registered));
+            MMDevice microphone = en.GetDevice(Devices.Microphone);
+            Assert.Equal(endpoints.IndexOf(Endpoint(endpoints, Devices.Microphone)), AudioEndpoints.IsInCollection(ref microphone, ref collection, out registered));
             Assert.True(registered);
 
             // A headset is plugged in: the playback page adds what the collection lacks.
-            AudioHost.SetState(Headphones, EDeviceState.DEVICE_STATE_ACTIVE);
-            MMDevice headphones = en.GetDevice(Headphones);
+            AudioHost.SetState(Devices.Headphones, EDeviceState.DEVICE_STATE_ACTIVE);
+            MMDevice headphones = en.GetDevice(Devices.Headphones);
             Assert.Equal(-1, AudioEndpoints.IsInCollection(ref headphones, ref collection, out registered));
             Assert.False(registered);
 
             // The speakers are removed: their entry tells the page.
-            AudioEndpoint speakers = Endpoint(endpoints, Speakers);
+            AudioEndpoint speakers = Endpoint(endpoints, Devices.Speakers);
             List<string> changes = new List<string>();
             speakers.PropertyChanged += (sender, e) => changes.Add(e.PropertyName);
-            AudioHost.SetState(Speakers, EDeviceState.DEVICE_STATE_NOTPRESENT);
+            AudioHost.SetState(Devices.Speakers, EDeviceState.DEVICE_STATE_NOTPRESENT);
             Assert.Contains("ActiveState", changes);
             Assert.False(speakers.ActiveState);
         }
@@ -117,7 +114,7 @@ namespace ClapTests
         [Fact]
         public void AudioEndpointVolumeMuteAndChannelLevelsReachTheDevice()
         {
-            MMDevice device = new MMDeviceEnumerator().GetDevice(Speakers);
+            MMDevice device = new MMDeviceEnumerator().GetDevice(Devices.Speakers);
             AudioEndpoint speakers = new AudioEndpoint(device);
             Assert.Equal(75f, speakers.VolumeLevel, 3);
             Assert.Equal(75f, speakers.EndpointChannelLevels[1].VolumeLevelScalar, 3);
@@ -132,7 +129,7 @@ namespace ClapTests
             // The user moves the left channel in Windows' own mixer.
             List<string> changes = new List<string>();
             speakers.EndpointChannelLevels[0].PropertyChanged += (sender, e) => changes.Add(e.PropertyName);
-            new MMDeviceEnumerator().GetDevice(Speakers).AudioEndpointVolume.Channels[0].VolumeLevelScalar = 0.6f;
+            new MMDeviceEnumerator().GetDevice(Devices.Speakers).AudioEndpointVolume.Channels[0].VolumeLevelScalar = 0.6f;
             Assert.Equal(60f, speakers.EndpointChannelLevels[0].VolumeLevelScalar, 3);
             Assert.Contains("VolumeLevelScalar", changes);
             Assert.Equal(0.6f, device.AudioEndpointVolume.Channels[0].VolumeLevelScalar, 3);
@@ -143,8 +140,8 @@ namespace ClapTests
         {
             SeedEffects();
             AudioEndpoints endpoints = new AudioEndpoints();
-            AudioEndpoint speakers = Endpoint(endpoints, Speakers);
-            AudioEndpoint microphone = Endpoint(endpoints, Microphone);
+            AudioEndpoint speakers = Endpoint(endpoints, Devices.Speakers);
+            AudioEndpoint microphone = Endpoint(endpoints, Devices.Microphone);
             Assert.True(endpoints.AnyEffects);
             Assert.True(speakers.EQEffect.Exists);
             Assert.True(speakers.CVTEffect.Exists);
@@ -160,8 +157,8 @@ namespace ClapTests
         {
             SeedEffects();
             Seed(Brinovel + @"\APO\EQAPO\Presets", "Rock", "5,4,3,2,1,0,1,2,3,4");
-            string device = Brinovel + @"\APO\EQAPO\" + Speakers;
-            EQEffectClass eq = new EQEffectClass(new MMDeviceEnumerator().GetDevice(Speakers));
+            string device = Brinovel + @"\APO\EQAPO\" + Devices.Speakers;
+            EQEffectClass eq = new EQEffectClass(new MMDeviceEnumerator().GetDevice(Devices.Speakers));
             Assert.Equal(new[] { "Rock", "Custom" }, eq.PresetNames);
 
             eq.SelectedPresetName = "Rock";
@@ -180,14 +177,14 @@ namespace ClapTests
 
             eq.Enabled = true;
             Assert.Equal(1, Read(device, "Enable"));
-            Assert.True(new EQEffectClass(new MMDeviceEnumerator().GetDevice(Speakers)).Enabled);
+            Assert.True(new EQEffectClass(new MMDeviceEnumerator().GetDevice(Devices.Speakers)).Enabled);
         }
 
         [Fact]
         public void BassEnhancerAndBandExpanderDriveTheirApis()
         {
             SeedEffects();
-            MMDevice speakers = new MMDeviceEnumerator().GetDevice(Speakers);
+            MMDevice speakers = new MMDeviceEnumerator().GetDevice(Devices.Speakers);
             BassEnhancerEffectClass bass = new BassEnhancerEffectClass(speakers);
             Assert.True(bass.Initialized);
             bass.GFXEnabledState = true;
@@ -213,8 +210,8 @@ namespace ClapTests
             Seed(cvt, "VisibleSurroundProfiles", "Stereo Speakers, Stereo Headphones, Pass Through, Custom");
             Seed(cvt, "VisibleRealSpeakerAngles", "10 20 30");
             Seed(cvt, "VisibleVirtualSpeakerAngles", "30 45 60");
-            string device = cvt + @"\" + Speakers;
-            CVTEffectClass surround = new CVTEffectClass(new MMDeviceEnumerator().GetDevice(Speakers));
+            string device = cvt + @"\" + Devices.Speakers;
+            CVTEffectClass surround = new CVTEffectClass(new MMDeviceEnumerator().GetDevice(Devices.Speakers));
             Assert.Equal(0, Read(device, "Config"));
             Assert.Equal(new[] { false, false, false, true }, surround.TheSurroundProfilesWrapper.IsCustomCollection);
 
@@ -236,7 +233,7 @@ namespace ClapTests
         public void AndreaOffersTheExposedFeaturesAndDrivesTheFilters()
         {
             SeedEffects();
-            MMDevice microphone = new MMDeviceEnumerator().GetDevice(Microphone);
+            MMDevice microphone = new MMDeviceEnumerator().GetDevice(Devices.Microphone);
             AndreaEffectsClass andrea = new AndreaEffectsClass(microphone);
             Assert.True(andrea.Initialized);
             Assert.True(andrea.CaptureNoiseCancellationAvailable);
@@ -256,8 +253,8 @@ namespace ClapTests
         public void EchoCancellingIsEnabledInTheRegistry()
         {
             SeedEffects();
-            MMDevice microphone = new MMDeviceEnumerator().GetDevice(Microphone);
-            string device = Brinovel + @"\APO\AECAPO\" + Microphone;
+            MMDevice microphone = new MMDeviceEnumerator().GetDevice(Devices.Microphone);
+            string device = Brinovel + @"\APO\AECAPO\" + Devices.Microphone;
             AECEffectClass aec = new AECEffectClass(microphone);
             Assert.False(aec.Enable);
             Assert.Equal(0, Read(device, "Enable"));

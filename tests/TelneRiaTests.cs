@@ -10,9 +10,6 @@ namespace ClapTests
     [Collection("Registry")]
     public class TelneRiaTests
     {
-        private const string Speakers = "{0.0.0.00000000}.{6a7d3c1e-21b4-4f3a-9c55-0d1e2f3a4b01}";
-        private const string Microphone = "{0.0.1.00000000}.{6a7d3c1e-21b4-4f3a-9c55-0d1e2f3a4b02}";
-        private const string Hdmi = "{0.0.0.00000000}.{6a7d3c1e-21b4-4f3a-9c55-0d1e2f3a4b04}";
 
         // The engine calls the callbacks of every handle still open, so the objects that own
         // them live as long as the program would keep them.
@@ -83,9 +80,9 @@ namespace ClapTests
         {
             MMDeviceEnumerator en = new MMDeviceEnumerator();
             RegKey key = new RegKey();
-            key.MoveKeyToFxProperties(en.GetDevice(Speakers));
+            key.MoveKeyToFxProperties(en.GetDevice(Devices.Speakers));
             Assert.Equal(@"Software\Microsoft\Windows\CurrentVersion\MMDevices\Audio\Render\{6a7d3c1e-21b4-4f3a-9c55-0d1e2f3a4b01}\FxProperties", key.SubPath);
-            key.MoveKeyToProperties(en.GetDevice(Microphone));
+            key.MoveKeyToProperties(en.GetDevice(Devices.Microphone));
             Assert.Equal(@"Software\Microsoft\Windows\CurrentVersion\MMDevices\Audio\Capture\{6a7d3c1e-21b4-4f3a-9c55-0d1e2f3a4b02}\Properties", key.SubPath);
             key.MoveKeyToProperties(null);
             Assert.EndsWith(@"\Properties", key.SubPath);
@@ -145,10 +142,10 @@ namespace ClapTests
         public void RecognisesTheSoundCardsEndpoints()
         {
             MMDeviceEnumerator en = new MMDeviceEnumerator();
-            Assert.True(TelneRia.TelneRia.IsBrinovelDevice(en.GetDevice(Speakers)));
-            Assert.False(TelneRia.TelneRia.IsBrinovelDevice(en.GetDevice(Hdmi)));
-            Assert.True(TelneRia.TelneRia.IsBrinovelEndpointHardwareId(en.GetDevice(Microphone).EndpointHardwareID));
-            Assert.False(TelneRia.TelneRia.IsBrinovelEndpointHardwareId(en.GetDevice(Hdmi).EndpointHardwareID));
+            Assert.True(TelneRia.TelneRia.IsBrinovelDevice(en.GetDevice(Devices.Speakers)));
+            Assert.False(TelneRia.TelneRia.IsBrinovelDevice(en.GetDevice(Devices.Hdmi)));
+            Assert.True(TelneRia.TelneRia.IsBrinovelEndpointHardwareId(en.GetDevice(Devices.Microphone).EndpointHardwareID));
+            Assert.False(TelneRia.TelneRia.IsBrinovelEndpointHardwareId(en.GetDevice(Devices.Hdmi).EndpointHardwareID));
         }
 
         [Fact]
@@ -182,7 +179,7 @@ namespace ClapTests
         {
             AudioHost.Reset();
             MMDeviceEnumerator en = new MMDeviceEnumerator();
-            MMDevice speakers = en.GetDevice(Speakers);
+            MMDevice speakers = en.GetDevice(Devices.Speakers);
             BrinovelWavesApi api = new BrinovelWavesApi();
             WavesEndpoint shell = new WavesEndpoint(speakers, false);
             Open.Add(api);
@@ -194,7 +191,7 @@ namespace ClapTests
             Assert.True(shell.WavesPreset_SetActiveTorritix(true, 1, 2));
             Assert.Equal(2, api.GetActiveSoundModeFromWavesDatabase(speakers));
             Assert.Equal(1, api.GetOutputType(speakers));
-            Assert.Equal(-1, api.GetOutputType(en.GetDevice(Hdmi)));
+            Assert.Equal(-1, api.GetOutputType(en.GetDevice(Devices.Hdmi)));
 
             changes.Clear();
             api.UpdateParameter(speakers, eWavesParams.PARAM_BASS_ON, 1, false, false, 0, true, true, true, eWavesSubtypes.SUBTYPE_LEVELER_NORMAL);

@@ -14,7 +14,6 @@ namespace ClapGUI
     public partial class EffectsPage : UserControl, IDisposable
     {
         private AudioEndpoints _allEndpoints;
-        private MainWindow _mainWindow;
         private MMDeviceEnumerator _mmDeviceEnumerator = new MMDeviceEnumerator();
         private bool _disposed = false;
 
@@ -23,7 +22,6 @@ namespace ClapGUI
             InitializeComponent();
 
             _allEndpoints = AllEndpoints;
-            _mainWindow = mainWindow;
             _mmDeviceEnumerator.OnDefaultDeviceChangedNotification += new AudioDefaultDeviceChangedDelegate(DefaultDeviceChangedNotificationHandler);
             SetEndpointsToDD();
         }
