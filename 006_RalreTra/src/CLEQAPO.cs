@@ -16,7 +16,7 @@ namespace RalreTra
     /// </summary>
     public class CLEQAPO
     {
-        public const int NumBands = 10;
+        private const int NumBands = 10;
         private const string CustomPresetName = "Custom";
         private const string CurrentPresetValue = "CurrentPreset";
         private const string GainsValue = "Gains";

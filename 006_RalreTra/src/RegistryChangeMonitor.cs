@@ -13,24 +13,19 @@ namespace RalreTra
 
     /// <summary>
     /// Watches a registry key, given by its full path with the hive's name first, and raises
-    /// Changed on its own thread when what the filter names changes. It polls the key, which
-    /// works where the host has no change notification.
+    /// Changed on its own thread when one of its values changes (LAST_SET). It polls the key,
+    /// which works where the host has no change notification.
     /// </summary>
     public class RegistryChangeMonitor : IDisposable
     {
-        [Flags]
         public enum REG_NOTIFY_CHANGE : uint
         {
-            NAME = 0x1,
-            ATTRIBUTES = 0x2,
-            LAST_SET = 0x4,
-            SECURITY = 0x8
+            LAST_SET = 0x4
         }
 
         private const int PollIntervalMs = 100;
         private readonly RegistryKey _hive;
         private readonly string _subKey;
-        private readonly REG_NOTIFY_CHANGE _filter;
         private Thread _thread;
         private volatile bool _running;
 
@@ -41,7 +36,6 @@ namespace RalreTra
             int separator = registryPath.IndexOf('\\');
             string hiveName = separator < 0 ? registryPath : registryPath.Substring(0, separator);
             _subKey = separator < 0 ? "" : registryPath.Substring(separator + 1);
-            _filter = filter;
             switch (hiveName.ToUpperInvariant())
             {
                 case "HKEY_LOCAL_MACHINE":
@@ -97,7 +91,7 @@ namespace RalreTra
         }
 
         /// <summary>
-        /// What the filter watches: subkey names for NAME, values for LAST_SET.
+        /// The key's values, as text to compare.
         /// </summary>
         private string Snapshot()
         {
@@ -108,18 +102,11 @@ namespace RalreTra
                     return null;
                 }
                 StringBuilder snapshot = new StringBuilder();
-                if ((_filter & REG_NOTIFY_CHANGE.NAME) != 0)
+                foreach (string name in key.GetValueNames())
                 {
-                    snapshot.Append(string.Join("|", key.GetSubKeyNames())).Append('\n');
-                }
-                if ((_filter & REG_NOTIFY_CHANGE.LAST_SET) != 0)
-                {
-                    foreach (string name in key.GetValueNames())
-                    {
-                        object value = key.GetValue(name);
-                        byte[] bytes = value as byte[];
-                        snapshot.Append(name).Append('=').Append(bytes != null ? BitConverter.ToString(bytes) : Convert.ToString(value)).Append('\n');
-                    }
+                    object value = key.GetValue(name);
+                    byte[] bytes = value as byte[];
+                    snapshot.Append(name).Append('=').Append(bytes != null ? BitConverter.ToString(bytes) : Convert.ToString(value)).Append('\n');
                 }
                 return snapshot.ToString();
             }

@@ -1,7 +1,7 @@
 // Stand-in for Windows' audio endpoint system (the CoreAudioApi wrapper over Core Audio).
 // One in-process store of endpoints, loaded at first use from AudioDevices.xml beside this
 // assembly. AudioHost's public members are the host's own side (a device plugged in or removed,
-// a default changed, a level measured); they change the store and raise the same notifications.
+// a default changed); they change the store and raise the same notifications.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -66,14 +66,6 @@ namespace CoreAudioApi
             {
                 en.RaiseDefaultDeviceChanged(new AudioDefaultDeviceChangedData(ep.Flow));
             }
-        }
-
-        /// <summary>
-        /// A level measured on the endpoint, one peak per channel (0..1).
-        /// </summary>
-        public static void SetPeaks(string id, params float[] peaks)
-        {
-            Array.Copy(peaks, Find(id).Peaks, peaks.Length);
         }
 
         internal static List<Endpoint> Endpoints
