@@ -167,14 +167,24 @@ namespace DraneVia
         }
 
         /// <summary>
-        /// The capture thread: opens the default capture endpoint's stream, reads it until
-        /// recording is no longer allowed and, unless the session is stream-only, writes what it
-        /// captured to RecordingFileName as a WAV file.
+        /// The capture thread: opens the stream of the default capture endpoint (eMultimedia, the
+        /// role the pages set), reads it until recording is no longer allowed and, unless the
+        /// session is stream-only, writes what it captured to RecordingFileName as a WAV file.
         /// </summary>
         private static unsafe void StartEngine(object recorder)
         {
             SoundRecorder self = (SoundRecorder)recorder;
-            MMDevice device = new MMDeviceEnumerator().GetDefaultAudioEndpoint(EDataFlow.eCapture, ERole.eMultimedia);
+            MMDevice device;
+            try
+            {
+                device = new MMDeviceEnumerator().GetDefaultAudioEndpoint(EDataFlow.eCapture, ERole.eMultimedia);
+            }
+            catch (COMException e)
+            {
+                // No capture endpoint: there is nothing to record.
+                Debug.WriteLine("StartEngine(): " + e.Message);
+                return;
+            }
             ushort numChannels = (ushort)device.AudioEndpointVolume.Channels.Count;
             byte[] format = new byte[40];
             fixed (byte* pFormat = format)
