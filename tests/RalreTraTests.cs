@@ -287,6 +287,10 @@ namespace ClapTests
 
                 retask.AllowPopupVisible = true;
                 Assert.Equal(1, Read(Brinovel + @"\Common", "JackRetaskPopupVisible"));
+                retask.DeviceIsHP = true;
+                retask.DeviceIsLineIn = true;
+                Assert.False(retask.DeviceIsHP);
+                Assert.True(retask.DeviceIsLineIn);
                 Assert.False(new JackRetask(4213).IsPluggedIn);
             }
             finally
