@@ -23,6 +23,8 @@ namespace ClapTests
             using (Lspp lspp = new Lspp())
             {
                 Assert.Equal(0, lspp.SetDefaultDevice(en.GetDevice(Devices.Hdmi), ERole.eMultimedia));
+                // Windows makes only an active endpoint the default.
+                Assert.NotEqual(0, lspp.SetDefaultDevice(en.GetDevice(Devices.Headphones), ERole.eMultimedia));
             }
             Assert.Equal(Devices.Hdmi, en.GetDefaultAudioEndpoint(EDataFlow.eRender, ERole.eMultimedia).ID);
             Assert.Equal(Devices.Speakers, en.GetDefaultAudioEndpoint(EDataFlow.eRender, ERole.eConsole).ID);

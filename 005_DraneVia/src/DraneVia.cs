@@ -359,8 +359,7 @@ namespace DraneVia
         /// </summary>
         public int SetDefaultDevice(MMDevice theDevice, ERole role)
         {
-            AudioHost.SetDefault(theDevice.ID, role);
-            return 0;
+            return AudioHost.SetDefault(theDevice.ID, role);
         }
 
         public unsafe int RegisterMicBoostLevelNotifications(MMDevice theDevice)

@@ -53,11 +53,16 @@ namespace CoreAudioApi
         }
 
         /// <summary>
-        /// Makes the endpoint the default for the role of its flow.
+        /// Makes the endpoint the default for the role of its flow. An endpoint that is not active
+        /// is refused with E_INVALIDARG and nothing changes.
         /// </summary>
-        public static void SetDefault(string id, ERole role)
+        public static int SetDefault(string id, ERole role)
         {
             Endpoint ep = Find(id);
+            if (ep.State != EDeviceState.DEVICE_STATE_ACTIVE)
+            {
+                return unchecked((int)0x80070057);
+            }
             lock (_lock)
             {
                 _defaults[DefaultKey(ep.Flow, role)] = id;
@@ -66,6 +71,7 @@ namespace CoreAudioApi
             {
                 en.RaiseDefaultDeviceChanged(new AudioDefaultDeviceChangedData(ep.Flow));
             }
+            return 0;
         }
 
         internal static List<Endpoint> Endpoints
