@@ -200,5 +200,65 @@ namespace ClapTests
             Assert.True(shell.WavesPreset_GetParameterTorritix(false, 6, &bassOn, 1, 2));
             Assert.Equal(1.0, bassOn);
         }
+
+        [Fact]
+        public unsafe void SubTypeUpdatesClearTheirOwnBitsAndKeepTheOthers()
+        {
+            AudioHost.Reset();
+            MMDeviceEnumerator en = new MMDeviceEnumerator();
+            MMDevice speakers = en.GetDevice(Devices.Speakers);
+            MMDevice mic = en.GetDevice(Devices.Microphone);
+            EnableMaxxVoicePro();
+            BrinovelWavesApi api = new BrinovelWavesApi();
+            WavesEndpoint render = new WavesEndpoint(speakers, false);
+            WavesEndpoint capture = new WavesEndpoint(mic, false);
+            Open.AddRange(new object[] { api, render, capture });
+            uint type;
+
+            // MaxxAudio: a Lync call is active; MaxxVolume goes off and back on, the leveler to midnight, then off.
+            Assert.True(render.WavesPreset_SetTypeTorritix(false, -1, -1, 0x40));
+            api.UpdateParameter(speakers, eWavesParams.PARAM_MAXXAUDIO_ON, 1, false, false, 0, true, false, true, eWavesSubtypes.SUBTYPE_LEVELER_MIDNIGHT);
+            render.WavesPreset_GetTypeTorritix(false, -1, -1, &type);
+            Assert.Equal(0x52u, type);
+            api.UpdateParameter(speakers, eWavesParams.PARAM_MAXXAUDIO_ON, 1, false, false, 0, true, true, false, eWavesSubtypes.SUBTYPE_LEVELER_MIDNIGHT);
+            render.WavesPreset_GetTypeTorritix(false, -1, -1, &type);
+            Assert.Equal(0x44u, type);
+
+            // MaxxVoice Pro: a Lync call is active; the single-speaker beam, the mic off, then the conference beam.
+            Assert.True(capture.WavesPreset_SetType_gen((int)WavesLSEndpointType.WAVESEP_DVRMVP, -1, -1, 0x2));
+            api.UpdateParameter(mic, (eWavesParams)eWavesMVPParams.MVAP_MAIN_ACTIVE, 1, true, true, eWavesMVPSubtypes.SUBTYPE_MAXXBEAM_SINGLE_SPEAKER, true, true, true, 0);
+            capture.WavesPreset_GetType_gen((int)WavesLSEndpointType.WAVESEP_DVRMVP, -1, -1, &type);
+            Assert.Equal(0x6u, type);
+            api.UpdateParameter(mic, (eWavesParams)eWavesMVPParams.MVAP_MAIN_ACTIVE, 0, false, true, eWavesMVPSubtypes.SUBTYPE_MAXXBEAM_SINGLE_SPEAKER, true, true, true, 0);
+            capture.WavesPreset_GetType_gen((int)WavesLSEndpointType.WAVESEP_DVRMVP, -1, -1, &type);
+            Assert.Equal(0x3u, type);
+            api.UpdateParameter(mic, (eWavesParams)eWavesMVPParams.MVAP_MAIN_ACTIVE, 1, true, true, eWavesMVPSubtypes.SUBTYPE_MAXXBEAM_CONFERENCE, true, true, true, 0);
+            capture.WavesPreset_GetType_gen((int)WavesLSEndpointType.WAVESEP_DVRMVP, -1, -1, &type);
+            Assert.Equal(0xAu, type);
+        }
+
+        [Fact]
+        public void AMicChangeRaisesTheCaptureEndpointsEvents()
+        {
+            AudioHost.Reset();
+            MMDevice mic = new MMDeviceEnumerator().GetDevice(Devices.Microphone);
+            EnableMaxxVoicePro();
+            BrinovelWavesApi api = new BrinovelWavesApi();
+            Open.Add(api);
+            List<MMDevice> presets = new List<MMDevice>();
+            api.PresetChangedEvent += (device, output, sound, user) => presets.Add(device);
+
+            api.UpdateParameter(mic, (eWavesParams)eWavesMVPParams.MVAP_BEAMFORMING_SELECT, 1, true, true, eWavesMVPSubtypes.SUBTYPE_MAXXBEAM_CONFERENCE, true, true, true, 0);
+            Assert.NotEmpty(presets);
+            Assert.All(presets, device => Assert.Equal(Devices.Microphone, device.ID));
+        }
+
+        private static void EnableMaxxVoicePro()
+        {
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Brinovel\CAP"))
+            {
+                key.SetValue("MVP", new byte[] { 1 });
+            }
+        }
     }
 }

@@ -257,13 +257,12 @@ namespace TelneRia
             // result is copied to every targeted mode.
             WavesPreset_GetTypeTorritix(false, -1, -1, (uint*)&iWavesType);
 
-            // The mask 0x60 covers bits 0x20 and 0x40, so the Lync bit set by UpdateLyncState is
-            // cleared here and not set back. Example: 0x65 becomes 0x05 before the new sub bits
-            // are ORed in.
+            // The mask 0x60 keeps the user EQ and Lync bits (0x20 and 0x40) and clears the sub
+            // bits. Example: 0x65 becomes 0x60 before the new sub bits are ORed in.
             const int iWavesBitMask = 0x60;
 
             // clear the sub bits
-            iWavesType &= ~iWavesBitMask;
+            iWavesType &= iWavesBitMask;
 
             // set the sub types
             if (!bMaxxAudioEnable)
@@ -327,8 +326,9 @@ namespace TelneRia
             WavesPreset_GetType_gen((int)WavesLSEndpointType.WAVESEP_DVRMVP, -1, -1, (uint*)&iWavesType);
 
             const int iWavesBitMask = 0x2;
-            // Only bit 0x2 is cleared before the new bits are applied.
-            iWavesType &= ~iWavesBitMask;
+            // Only the Lync bit 0x2 is kept; the other bits are cleared before the new bits are
+            // applied.
+            iWavesType &= iWavesBitMask;
 
             // set the sub types
             if (!bMAXXVoiceProMicEnable)
@@ -350,9 +350,10 @@ namespace TelneRia
             {
                 // torritix presets output mode is 0,1,2
                 iStart = 0;
-                // Output modes come from the MA output count, even though this loop writes MVP
-                // types.
-                iStop = m_iWavesOutputModeCount - 1;
+                // Output modes are counted on the DVR-MVP handle that this loop writes.
+                int iOutputModeCount = 0;
+                WavesPreset_GetCount_gen((int)WavesLSEndpointType.WAVESEP_DVRMVP, &iOutputModeCount, null);
+                iStop = iOutputModeCount - 1;
             }
 
             // then there are m_iWavesSoundModeCount_MVP total SoundModes
@@ -2559,17 +2560,16 @@ namespace TelneRia
                 // it. Dropping this field while the registration is live would leave the engine
                 // calling into a collected delegate.
                 m_WavesPresetChangedCallback = new WavesCallbackPresetChangedDelegate(WavesPresetChangedCallback);
-                // bIsDb is false, so the callback is attached to the WAVESFXdvr handle. On a
-                // capture device that handle is never set by InitializeWavesCapture and stays
-                // IntPtr.Zero.
+                // bIsDb is false, so the callback is attached to the WAVESFXdvr handle, or on a
+                // capture device to the WAVESFXdvrmvp handle.
                 RegisterWavesPresetChangeNotificationMA4(false, m_WavesPresetChangedCallback);
             }
 
             if (m_WavesParameterChangedCallback == null)
             {
                 m_WavesParameterChangedCallback = new WavesCallbackParameterChangedDelegate(WavesParameterChangedCallback);
-                // As with the preset callback, this registers on WAVESFXdvr, and the field keeps
-                // the delegate alive for the native side.
+                // As with the preset callback, this registers on WAVESFXdvr or WAVESFXdvrmvp, and
+                // the field keeps the delegate alive for the native side.
                 RegisterWavesParameterChangeNotificationMA4(false, m_WavesParameterChangedCallback);
             }
         }
@@ -2598,13 +2598,15 @@ namespace TelneRia
             }
             else
             {
+                // A capture endpoint has no WAVESFXdvr; its engine is the DVR-MVP handle.
+                IntPtr pEffect = m_device.DataFlow == EDataFlow.eCapture ? m_wavesHandles.WAVESFXdvrmvp : WAVESFXdvr;
                 if (m_bIs64BitOS)
                 {
-                    bRet = WavesFX_Preset_RegisterChangeNotification_64(WAVESFXdvr, m_WavesPresetChangedCallback, IntPtr.Zero);
+                    bRet = WavesFX_Preset_RegisterChangeNotification_64(pEffect, m_WavesPresetChangedCallback, IntPtr.Zero);
                 }
                 else
                 {
-                    bRet = WavesFX_Preset_RegisterChangeNotification(WAVESFXdvr, m_WavesPresetChangedCallback, IntPtr.Zero);
+                    bRet = WavesFX_Preset_RegisterChangeNotification(pEffect, m_WavesPresetChangedCallback, IntPtr.Zero);
                 }
             }
             return bRet;
@@ -2633,13 +2635,15 @@ namespace TelneRia
             }
             else
             {
+                // A capture endpoint has no WAVESFXdvr; its engine is the DVR-MVP handle.
+                IntPtr pEffect = m_device.DataFlow == EDataFlow.eCapture ? m_wavesHandles.WAVESFXdvrmvp : WAVESFXdvr;
                 if (m_bIs64BitOS)
                 {
-                    bRet = WavesFX_RegisterChangeNotification_64(WAVESFXdvr, future, wavesParameterCallBack, pUserData);
+                    bRet = WavesFX_RegisterChangeNotification_64(pEffect, future, wavesParameterCallBack, pUserData);
                 }
                 else
                 {
-                    bRet = WavesFX_RegisterChangeNotification(WAVESFXdvr, future, wavesParameterCallBack, pUserData);
+                    bRet = WavesFX_RegisterChangeNotification(pEffect, future, wavesParameterCallBack, pUserData);
                 }
             }
 
