@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Diagnostics;
+using System.Linq;
 using System.Threading;
 using CoreAudioApi;
 using JackDriver;
@@ -347,6 +348,26 @@ namespace ClapTests
             SendVerbsForL20 sendVerbs = new SendVerbsForL20();
             Assert.True(sendVerbs.Exists);
             Assert.False(sendVerbs.Enabled);
+        }
+
+        [Fact]
+        public void PowerDownSendsItsVerbsInOrderThroughTheShell()
+        {
+            string log = System.IO.Path.GetTempPath() + "SendVerb.log";
+            System.IO.File.Delete(log);
+            Seed(Brinovel + @"\Common", "SendVerbsForDemo", 1);
+            // Made on the program's UI thread, which has a dispatcher.
+            System.Windows.Threading.Dispatcher.CurrentDispatcher.ToString();
+            SendVerbsForL20 sendVerbs = new SendVerbsForL20();
+            Assert.True(sendVerbs.Enabled);
+
+            sendVerbs.PowerDownL20();
+            string[] verbs = System.IO.File.ReadAllLines(log);
+            Assert.Equal(new[] { "00170500", "00171503", "0017160F", "0017170F", "02470301", "02450000", "02440089", "02450014", "02440080",
+                                 "00170500", "02450016", "02440004", "02450015", "000F0000", "0244000F", "000F0000", "02440011", "02450016", "000F0000", "02440002" },
+                         verbs.Take(20));
+            Assert.Equal(new[] { "00171500", "0017160F", "0017170F" }, verbs.Skip(verbs.Length - 3));
+            Assert.Equal(251, verbs.Length);
         }
     }
 }
