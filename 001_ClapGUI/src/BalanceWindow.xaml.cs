@@ -23,7 +23,7 @@ namespace ClapGUI
             InitializeComponent();
         }
 
-        public BalanceWindow(AudioEndpoint theEndpoint)
+        public BalanceWindow(AudioEndpoint theEndpoint) : this()
         {
             StackPanel theStackPanel = new StackPanel();
             theStackPanel.Orientation = Orientation.Vertical;

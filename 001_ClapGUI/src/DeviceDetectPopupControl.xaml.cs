@@ -127,6 +127,9 @@ namespace ClapGUI
             // throw.
             Popup popup = (Popup)this.Parent;
             popup.IsOpen = false;
+
+            // The balloon is gone, so JackRetask waits for the next plug.
+            _jackOfSpades.PopupIsOpen = false;
         }
 
         private void MouseLeftButtonUp_NeverShow(object sender, System.Windows.Input.MouseButtonEventArgs e)
