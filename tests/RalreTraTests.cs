@@ -134,6 +134,10 @@ namespace ClapTests
             Assert.Equal(60f, speakers.EndpointChannelLevels[0].VolumeLevelScalar, 3);
             Assert.Contains("VolumeLevelScalar", changes);
             Assert.Equal(0.6f, device.AudioEndpointVolume.Channels[0].VolumeLevelScalar, 3);
+
+            // A channel's level in decibels reaches the device as it is.
+            speakers.EndpointChannelLevels[0].VolumeLevel = -6f;
+            Assert.Equal(-6f, device.AudioEndpointVolume.Channels[0].VolumeLevel, 2);
         }
 
         [Fact]
@@ -226,7 +230,7 @@ namespace ClapTests
             Assert.Equal(0xF0F1F, Read(device, "Config"));
             Assert.Equal(1, Read(device, "RealSpeakerAngleIndex"));
             surround.TheVirtualSpeakerAnglesWrapper.SelectedVirtualSpeakerAngleIndex = 1;
-            Assert.Equal(0xF02FF, Read(device, "Config"));
+            Assert.Equal(0xF021F, Read(device, "Config"));
             Assert.Equal(2, Read(device, "VirtualSpeakerAngleIndex"));
         }
 
@@ -237,6 +241,7 @@ namespace ClapTests
             MMDevice microphone = new MMDeviceEnumerator().GetDevice(Devices.Microphone);
             AndreaEffectsClass andrea = new AndreaEffectsClass(microphone);
             Assert.True(andrea.Initialized);
+            Assert.True(andrea.TheAndreaAPOInterface.IsAndreaAPOEnabled());
             Assert.True(andrea.CaptureNoiseCancellationAvailable);
             Assert.True(andrea.LightBeamFormingAvailable);
             Assert.False(andrea.AggressiveBeamFormingAvailable);
@@ -269,11 +274,10 @@ namespace ClapTests
             string driverClass = @"SYSTEM\ControlSet001\Control\Class\{4D36E96C-E325-11CE-BFC1-08002BE10318}";
             Registry.LocalMachine.DeleteSubKeyTree(driverClass, false);
             Registry.LocalMachine.CreateSubKey(driverClass + @"\0000").Close();
-            Registry.LocalMachine.CreateSubKey(driverClass + @"\Properties").Close();
-            // Windows compares value names whatever their case; Mono's registry needs the upper-case name.
-            Seed(driverClass + @"\0001\cs420x", "N05HPLIJACKINSERTED", new byte[] { 1 });
-            Registry.LocalMachine.CreateSubKey(driverClass + @"\0002").Close();
             Registry.LocalMachine.CreateSubKey(driverClass + @"\0001").Close();
+            // The codec's driver has the highest index. Windows compares value names whatever
+            // their case; Mono's registry needs the upper-case name.
+            Seed(driverClass + @"\0002\cs420x", "N05HPLIJACKINSERTED", new byte[] { 1 });
             Seed(Brinovel + @"\Common", "JackRetaskEnable", 1);
 
             // The driver's jack detection is not loaded, so no popup is armed.

@@ -242,9 +242,9 @@ namespace RalreTra
 
         #region Private Variables to detect OS version to call 64/32 bit binaries
         /// <summary>
-        /// The flag is set once in the constructor from the operating system's bitness, not the
-        /// process's. Every wrapper and the finalizer branch on it, so registration and
-        /// unregistration always go to the same library.
+        /// The flag is set once in the constructor from the process's bitness, since a process
+        /// loads only a library of its own bitness. Every wrapper and the finalizer branch on it,
+        /// so registration and unregistration always go to the same library.
         /// </summary>
         private bool bIs64bitOS;
         #endregion
@@ -279,14 +279,14 @@ namespace RalreTra
         internal AndreaAPOInterface()
         {
             //test whether we need to use 32 or 64 bit binaries to call Andrea Audio Filters.
-            bIs64bitOS = Environment.Is64BitOperatingSystem;
+            bIs64bitOS = Environment.Is64BitProcess;
 
             // This is important for edge case situations and when reentering is possible  
             //  gch will be used to avoid premature gc interference when used with unmanaged code.
             object obj = this;
-            // A normal handle roots this object, so it stays alive while the library holds the
-            // context. The handle is released only in the finalizer.
-            m_gch = GCHandle.Alloc(obj);
+            // A weak handle does not root this object, so the finalizer can run and unregister
+            // the callback once the object is dropped. The handle is released only there.
+            m_gch = GCHandle.Alloc(obj, GCHandleType.Weak);
 
             // Create delegate before calling in.  If it is created in the call parameter,  
             //  the runtime loses track of it after the call returns and we crash  
@@ -393,11 +393,11 @@ namespace RalreTra
             bool bResult = false;
             if (bIs64bitOS == true)
             {
-                bResult = AEIsAPODisabled_64();
+                bResult = !AEIsAPODisabled_64();
             }
             else
             {
-                bResult = AEIsAPODisabled();
+                bResult = !AEIsAPODisabled();
             }
             return bResult;
         }
@@ -492,19 +492,20 @@ namespace RalreTra
 
         /// <summary>
         /// The caller allocates the array. The library fills it in place, and the same reference is
-        /// returned rather than a new array.
+        /// returned rather than a new array; when the library reports an error, null is returned.
         /// </summary>
         public float[] GetAndreaEQValues(float[] farrayEQGetValues)
         {
+            int iResult = 0;
             if (bIs64bitOS == true)
             {
-                AEGetEQValues_64(farrayEQGetValues);
+                iResult = AEGetEQValues_64(farrayEQGetValues);
             }
             else
             {
-                AEGetEQValues(farrayEQGetValues);
+                iResult = AEGetEQValues(farrayEQGetValues);
             }
-            return farrayEQGetValues;
+            return iResult == 0 ? farrayEQGetValues : null;
         }
 
         public int SetAndreaEQValues(float[] farrayEQSetValues)

@@ -695,10 +695,9 @@ namespace RalreTra
         }
 
         /// <summary>
-        /// Bits 8-11 come from the angle and bits 12-15 and 20-31 from the config. Bits 0-7 and
-        /// 16-19 always end up set, since every angle value has a low byte of 0xFF. Example: config
-        /// 0xF231F with angle 30 gives 0xF21FF. A config of 0 to 14 becomes 0xF0FFF first, which
-        /// gives 0xF01FF.
+        /// Bits 8-11 come from the angle and bits 4-7 (the real speaker angle), 12-15 and 20-31
+        /// from the config. Bits 0-3 and 16-19 always end up set. Example: config 0xF231F with
+        /// angle 30 gives 0xF211F. A config of 0 to 14 becomes 0xF0FFF first, which gives 0xF01FF.
         /// </summary>
         private UInt32 UpdateBitMask(UInt32 DWORDCurrentConfig)
         {
@@ -719,7 +718,7 @@ namespace RalreTra
             // clear the bits so that they are all set to zero
             temp = VirtualSpeakerAngleBitMask & temp1;
             // set the new bits.
-            TempConfig = temp | _uiRealVirtualAngle;
+            TempConfig = temp | (_uiRealVirtualAngle & ~VirtualSpeakerAngleBitMask);
 
             // at this point, TempConfig contains the bits which indicate the new virtual speaker angle combined with
             // 28 other bits from the DWORD.

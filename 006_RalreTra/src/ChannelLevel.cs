@@ -46,10 +46,10 @@ namespace RalreTra
             set
             {
                 _volumeLevel = value;
-                // The screen value is divided by 100 before it reaches the device, so 50 is
-                // written as 0.5.
+                // The level is in decibels on the screen and on the device alike, so it is
+                // written unchanged.
                 if (!_insideCallback)
-                    _mmDevice.AudioEndpointVolume.Channels[(int)Channel].VolumeLevel = (float)value / 100.0f;
+                    _mmDevice.AudioEndpointVolume.Channels[(int)Channel].VolumeLevel = (float)value;
                 OnPropertyChanged("VolumeLevel");
             }
         }
@@ -61,7 +61,7 @@ namespace RalreTra
             set
             {
                 _volumeLevelScalar = value;
-                // The same division by 100 applies here: 75 becomes 0.75.
+                // The screen value is divided by 100 before it reaches the device: 75 becomes 0.75.
                 if (!_insideCallback)
                     _mmDevice.AudioEndpointVolume.Channels[(int)Channel].VolumeLevelScalar = (float)value / 100.0f;
                 OnPropertyChanged("VolumeLevelScalar");

@@ -291,10 +291,12 @@ namespace RalreTra
                 iRetCode = _oPlugDetectObject.RegisterForEvent(pEventHandle, ref iRetVal);
             }
 
-            // The handle is kept only when registration returns 0; otherwise it stays zero, and
-            // device type calls, the wait and the popup are all skipped.
+            // The handle is kept only when registration returns 0; otherwise it is closed and the
+            // field stays zero, and device type calls, the wait and the popup are all skipped.
             if (0 == iRetCode)
                 _pPlugDetectEventHandle = pEventHandle;
+            else if (pEventHandle != IntPtr.Zero)
+                _oPlugDetectObject.CloseEventHandle(pEventHandle);
         }
         
         public void GetDriverRegKeyForPlugState()
@@ -314,7 +316,7 @@ namespace RalreTra
             // go to highest index (start at index 0 so need to subtract one from count)
             iNumOfDrivers--;
 
-            for (Int32 i = iNumOfDrivers - 1; i >= 0; i--)
+            for (Int32 i = iNumOfDrivers; i >= 0; i--)
             {
                 // SYSTEM\CurrentControlSet\Control\Class\{4d36e96c-e325-11ce-bfc1-08002be10318}\0008
                 sbTempStr = new StringBuilder(string.Empty);

@@ -312,6 +312,7 @@ namespace RalreTra
 
                 process = Process.Start(processInfo);
                 process.WaitForExit();
+                process.Close();
             }
             process.Close();
             
