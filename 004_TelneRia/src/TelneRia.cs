@@ -51,6 +51,7 @@ namespace TelneRia
         #endregion
 
         protected IBrinovelService m_servicePipeProxy = null;
+        protected ChannelFactory<IBrinovelService> m_pipeFactory = null;
 
         private bool disposed = false;
 
@@ -72,6 +73,10 @@ namespace TelneRia
             {
                 if (disposing)
                 {
+                    // Aborting the factory closes the channel it made as well.
+                    if (m_pipeFactory != null)
+                        m_pipeFactory.Abort();
+                    m_pipeFactory = null;
                     m_servicePipeProxy = null;
                 }
                 disposed = true; // Note disposing has been done.
@@ -82,17 +87,17 @@ namespace TelneRia
 
         public IBrinovelService GetServiceChannel()
         {
-            // The proxy is built on first use and then reused. Dispose only clears the reference,
-            // so a later call builds a new one.
+            // The proxy is built on first use and then reused. Dispose closes the factory and its
+            // channel and clears the references, so a later call builds a new one.
             if (null == m_servicePipeProxy)
             {
                 string strNetPipeEndPointAddress = "net.pipe://localhost/BrinovelServiceHost";
                 // Create a channel
-                ChannelFactory<IBrinovelService> pipeFactory =
+                m_pipeFactory =
                 new ChannelFactory<IBrinovelService>(new NetNamedPipeBinding(),
                 new EndpointAddress(strNetPipeEndPointAddress));
 
-                m_servicePipeProxy = pipeFactory.CreateChannel();
+                m_servicePipeProxy = m_pipeFactory.CreateChannel();
             }
 
             return m_servicePipeProxy;

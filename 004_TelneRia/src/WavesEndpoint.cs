@@ -116,9 +116,9 @@ namespace TelneRia
             m_device = theDevice;
             m_bIsMA3 = isMA3;
             // Chooses between the MaxxAudioAPOShell.dll and MaxxAudioAPOShell64.dll imports by
-            // operating-system bitness, not by the bitness of this process. Every wrapper below
-            // branches on this flag.
-            m_bIs64BitOS = Environment.Is64BitOperatingSystem;
+            // the bitness of this process, which loads only a library of its own bitness. Every
+            // wrapper below branches on this flag.
+            m_bIs64BitOS = Environment.Is64BitProcess;
 
             // init the handles
             m_wavesHandles = new BrinovelWavesHandles();
@@ -2438,42 +2438,35 @@ namespace TelneRia
                 }
             }
 
-            // The steps are chained: a failed uninitialize on one handle skips releasing the
-            // handles after it. If WAVESFXdb is already zero, bRet stays false and neither eq nor
-            // dvreq is released.
-            if (bRet)
+            // Each open handle is released whether or not the ones before it were. The result is
+            // true only when WAVESFXdb was open and every release succeeded.
+            if (m_wavesHandles.WAVESFXeq != IntPtr.Zero)
             {
-                if (m_wavesHandles.WAVESFXeq != IntPtr.Zero)
+                if (m_bIs64BitOS)
                 {
-                    if (m_bIs64BitOS)
-                    {
-                        bRet = WavesFX_Uninitialize_64(m_wavesHandles.WAVESFXeq);
-                    }
-                    else
-                    {
-                        bRet = WavesFX_Uninitialize(m_wavesHandles.WAVESFXeq);
-                    }
+                    bRet &= WavesFX_Uninitialize_64(m_wavesHandles.WAVESFXeq);
+                }
+                else
+                {
+                    bRet &= WavesFX_Uninitialize(m_wavesHandles.WAVESFXeq);
                 }
             }
 
-            if (bRet)
+            if (m_wavesHandles.WAVESFXdvreq != IntPtr.Zero)
             {
-                if (m_wavesHandles.WAVESFXdvreq != IntPtr.Zero)
+                if (m_bIs64BitOS)
                 {
-                    if (m_bIs64BitOS)
-                    {
-                        bRet = WavesFX_Uninitialize_64(m_wavesHandles.WAVESFXdvreq);
-                    }
-                    else
-                    {
-                        bRet = WavesFX_Uninitialize(m_wavesHandles.WAVESFXdvreq);
-                    }
+                    bRet &= WavesFX_Uninitialize_64(m_wavesHandles.WAVESFXdvreq);
+                }
+                else
+                {
+                    bRet &= WavesFX_Uninitialize(m_wavesHandles.WAVESFXdvreq);
                 }
             }
 
             // whether we succeed or fail set our vars to zero
             m_wavesHandles.WAVESFXdb = IntPtr.Zero;
-            // Handles are zeroed even when an uninitialize call failed or was skipped. After this
+            // Handles are zeroed even when an uninitialize call failed. After this
             // the engine handles are no longer reachable from this object, and later calls through
             // the non-_gen methods pass IntPtr.Zero.
             m_wavesHandles.WAVESFXeq = IntPtr.Zero;
@@ -2503,20 +2496,17 @@ namespace TelneRia
                 }
             }
 
-            // If the MVP handle is zero or fails to release, the DVR-MVP handle is not released,
-            // but it is still zeroed below.
-            if (bRet)
+            // The DVR-MVP handle is released whether or not the MVP handle was. The result is
+            // true only when the MVP handle was open and both releases succeeded.
+            if (m_wavesHandles.WAVESFXdvrmvp != IntPtr.Zero)
             {
-                if (m_wavesHandles.WAVESFXdvrmvp != IntPtr.Zero)
+                if (m_bIs64BitOS)
                 {
-                    if (m_bIs64BitOS)
-                    {
-                        bRet = WavesFX_Uninitialize_64(m_wavesHandles.WAVESFXdvrmvp);
-                    }
-                    else
-                    {
-                        bRet = WavesFX_Uninitialize(m_wavesHandles.WAVESFXdvrmvp);
-                    }
+                    bRet &= WavesFX_Uninitialize_64(m_wavesHandles.WAVESFXdvrmvp);
+                }
+                else
+                {
+                    bRet &= WavesFX_Uninitialize(m_wavesHandles.WAVESFXdvrmvp);
                 }
             }
 
