@@ -130,6 +130,13 @@ namespace ClapTests
                 peak = Math.Max(peak, Math.Abs(BitConverter.ToInt16(wav, i)));
             }
             Assert.InRange(peak, 16000, 16400);
+
+            // Reading the recording back leaves the file free.
+            using (SoundRecorder reader = new SoundRecorder())
+            {
+                reader.TestOfTheDay(1);
+            }
+            File.Open(SoundRecorder.RecordingFileName, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
             File.Delete(SoundRecorder.RecordingFileName);
         }
 

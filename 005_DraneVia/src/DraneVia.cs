@@ -56,7 +56,7 @@ namespace DraneVia
 
         /// <summary>
         /// COM is initialized here for the constructing thread and balanced by CoUninitialize in
-        /// ReleaseNative, so dispose on the same thread.
+        /// DisposeManaged, so dispose on the same thread.
         /// </summary>
         public unsafe SoundRecorder()
         {
@@ -89,16 +89,18 @@ namespace DraneVia
         /// </summary>
         public void StartRecording([MarshalAs(UnmanagedType.U1)] bool bResume, [MarshalAs(UnmanagedType.U1)] bool bStreamOnly)
         {
-            // The state check and the setting of _allowRecording take separate lock acquisitions,
-            // so two callers can both see "not recording" and each start a thread.
+            // The state is checked and set under one lock acquisition, so of two callers only
+            // the first sees "not recording" and starts a thread.
             _recordingMutex.WaitOne();
             bool isRecording = _isRecording;
+            if (!isRecording)
+            {
+                _isRecording = true;
+                _allowRecording = true;
+            }
             _recordingMutex.ReleaseMutex();
             if (!isRecording)
             {
-                _recordingMutex.WaitOne();
-                _allowRecording = true;
-                _recordingMutex.ReleaseMutex();
                 _streamOnly = bStreamOnly;
                 Thread thread = new Thread(new ParameterizedThreadStart(StartEngine));
                 _recordingThread = thread;
@@ -151,14 +153,16 @@ namespace DraneVia
         {
             try
             {
-                FileStream stream = File.OpenRead(fileName);
-                byte[] riffHeader = new byte[12];
-                stream.Read(riffHeader, 0, 12);
-                IntPtr buffer = Marshal.AllocHGlobal(Marshal.SizeOf(riffHeader[0]) * riffHeader.Length);
-                Marshal.Copy(riffHeader, 0, buffer, 12);
-                Marshal.FreeHGlobal(buffer);
-                byte[] formatChunk = new byte[24];
-                stream.Read(formatChunk, 0, 24);
+                using (FileStream stream = File.OpenRead(fileName))
+                {
+                    byte[] riffHeader = new byte[12];
+                    stream.Read(riffHeader, 0, 12);
+                    IntPtr buffer = Marshal.AllocHGlobal(Marshal.SizeOf(riffHeader[0]) * riffHeader.Length);
+                    Marshal.Copy(riffHeader, 0, buffer, 12);
+                    Marshal.FreeHGlobal(buffer);
+                    byte[] formatChunk = new byte[24];
+                    stream.Read(formatChunk, 0, 24);
+                }
             }
             catch (Exception e)
             {
@@ -183,6 +187,7 @@ namespace DraneVia
             {
                 // No capture endpoint: there is nothing to record.
                 Debug.WriteLine("StartEngine(): " + e.Message);
+                self.SetRecordingState(false);
                 return;
             }
             ushort numChannels = (ushort)device.AudioEndpointVolume.Channels.Count;
@@ -191,6 +196,7 @@ namespace DraneVia
             {
                 if (!MicBoostController.PopulateWfe((tWAVEFORMATEX*)pFormat, 16, 48000, numChannels))
                 {
+                    self.SetRecordingState(false);
                     return;
                 }
                 // The WAVEFORMATEXTENSIBLE tail: valid bits, channel mask and KSDATAFORMAT_SUBTYPE_PCM.
@@ -281,23 +287,33 @@ namespace DraneVia
 
         /// <summary>
         /// KillRecordingThread runs before CoUninitialize, so the worker is told to stop before COM
-        /// is torn down on this thread.
+        /// is torn down on this thread. The worker uses the mutex until it ends, so it is waited
+        /// for before ReleaseNative closes the mutex.
         /// </summary>
         private void DisposeManaged()
         {
             if (!_disposed)
             {
                 KillRecordingThread();
+                if (_recordingThread != null)
+                {
+                    _recordingThread.Join();
+                }
+                Module1.CoUninitialize();
                 ReleaseNative();
                 _disposed = true;
             }
         }
 
+        /// <summary>
+        /// Also runs on the finalizer thread, which never initialized COM here, so it only closes
+        /// the mutex.
+        /// </summary>
         private void ReleaseNative()
         {
             if (!_disposed)
             {
-                Module1.CoUninitialize();
+                _recordingMutex.Close();
                 _disposed = true;
             }
         }
