@@ -45,6 +45,13 @@ namespace ClapTests
             }
             Assert.Equal("00000407", Loc.GetSystemLocaleRegCultureCode());
             Assert.Equal("de-DE", Loc.GetSystemLocaleIetfLanguageCode());
+
+            // Irish English.
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SYSTEM\CurrentControlSet\Control\Nls\Locale"))
+            {
+                key.SetValue("", "00001809");
+            }
+            Assert.Equal("en-IE", Loc.GetSystemLocaleIetfLanguageCode());
         }
     }
 }

@@ -133,7 +133,7 @@ namespace LocalizeLanguage
                     ietfTagOut = "en-GB";
                     break;
                 case "00001809":
-                    ietfTagOut = "en-IR";
+                    ietfTagOut = "en-IE";
                     break;
                 case "00000409":
                     ietfTagOut = "en-US";
@@ -474,9 +474,9 @@ namespace LocalizeLanguage
         // input either a cultureInfo, or fallback to m_currentIetfLanguageTag.
         public static string LocalizeString(string idTag, CultureInfo culture)
         {
-            // The key used is the culture's IetfLanguageTag, which is not passed through
-            // ConvIetfLanguageTag. For example, zh-HK finds no zh-HK column and returns the tag.
-            return LocalizeString(idTag, culture.IetfLanguageTag);
+            // The culture's IetfLanguageTag is passed through ConvIetfLanguageTag, so zh-HK, for
+            // example, finds the zh-TW column.
+            return LocalizeString(idTag, ConvIetfLanguageTag(culture.IetfLanguageTag));
         }        
         public static string LocalizeString(string idTag)
         {
@@ -520,8 +520,10 @@ namespace LocalizeLanguage
                     {
                         localizedString = messageDictionary[inetLanguageTag];
 
-                        // ReadInnerXml keeps "&amp;" in the stored text, so it is turned back into
-                        // "&" here. Other entities, such as "&lt;", are returned as stored.
+                        // ReadInnerXml keeps "&lt;", "&gt;" and "&amp;" in the stored text, so they
+                        // are turned back into "<", ">" and "&" here. "&amp;" goes last, so an
+                        // escaped "&lt;" in a translation stays "&lt;".
+                        localizedString = localizedString.Replace("&lt;", "<").Replace("&gt;", ">");
                         if (localizedString.Contains("&amp;"))
                         {
                             localizedString = localizedString.Replace("&amp;", "&");
