@@ -192,6 +192,11 @@ namespace ClapGUI
 			}
 			catch (System.Exception)
 			{
+				// The pages could not be built: as with no endpoints, the warning shows and swipes
+				// are skipped.
+				_pages = null;
+				this.tbNoAudioServiceWarning.Visibility = System.Windows.Visibility.Visible;
+				this.NavLEDStackPanel.Visibility = System.Windows.Visibility.Collapsed;
 			}
 		}
 

@@ -201,7 +201,16 @@ namespace ClapGUI
             this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, (Action)(() =>
             {
                 MMDeviceEnumerator enumerator2 = new MMDeviceEnumerator();
-                MMDevice dev = enumerator2.GetDefaultAudioEndpoint(EDataFlow.eRender, ERole.eMultimedia); 
+                MMDevice dev;
+                try
+                {
+                    dev = enumerator2.GetDefaultAudioEndpoint(EDataFlow.eRender, ERole.eMultimedia);
+                }
+                catch (System.Runtime.InteropServices.COMException)
+                {
+                    // No render endpoint: there is no default to select.
+                    return;
+                }
 
                 if (_view != null)
                 {
@@ -341,6 +350,10 @@ namespace ClapGUI
         private void balanceButton_Click(object sender, RoutedEventArgs e)
         {
             var current_ep = (AudioEndpoint)_view.CurrentItem;
+            if (current_ep == null)
+            {
+                return;
+            }
             BalanceWindow win = new BalanceWindow(current_ep);
 
             win.ShowDialog();
@@ -428,6 +441,10 @@ namespace ClapGUI
         private void ActiveDevice_MouseUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             var current_ep = (AudioEndpoint)_view.CurrentItem;
+            if (current_ep == null)
+            {
+                return;
+            }
             // Sets the default for the multimedia role only. The resulting default-change
             // notification then reselects the matching entry.
             _mainWindow.m_lodgepp.SetDefaultDevice(current_ep.MMDevice, ERole.eMultimedia);

@@ -312,7 +312,16 @@ namespace ClapGUI
             Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(delegate()
             {
                 MMDeviceEnumerator mmDeviceEnumerator = new MMDeviceEnumerator();
-                MMDevice device = mmDeviceEnumerator.GetDefaultAudioEndpoint(EDataFlow.eCapture, ERole.eMultimedia);
+                MMDevice device;
+                try
+                {
+                    device = mmDeviceEnumerator.GetDefaultAudioEndpoint(EDataFlow.eCapture, ERole.eMultimedia);
+                }
+                catch (System.Runtime.InteropServices.COMException)
+                {
+                    // No capture endpoint: there is no default to select.
+                    return;
+                }
 
 				if (_view != null)
 				{
@@ -429,6 +438,8 @@ namespace ClapGUI
 			// Register this device for changes in boost level for this device.
 			if (!_mainWindow.m_lodgepp.IsDeviceRegistered(audioEndpoint.MMDevice))
 			{
+				// One handler serves every registered device, so it is attached only once.
+				_mainWindow.m_lodgepp.OnAudioEndpointPropertyChanged -= LsppAudioEndpointPropertyChangedHandler;
 				_mainWindow.m_lodgepp.OnAudioEndpointPropertyChanged += LsppAudioEndpointPropertyChangedHandler;
 				hr = _mainWindow.m_lodgepp.RegisterMicBoostLevelNotifications(audioEndpoint.MMDevice);
 			}
@@ -518,6 +529,8 @@ namespace ClapGUI
 		private void balanceButton_Click(object sender, RoutedEventArgs e)
 		{
 			AudioEndpoint audioEndpoint = (AudioEndpoint)_view.CurrentItem;
+			if (audioEndpoint == null)
+				return;
 			BalanceWindow balanceWindow = new BalanceWindow(audioEndpoint);
 			balanceWindow.ShowDialog();
 
@@ -615,6 +628,8 @@ namespace ClapGUI
 		private void ActiveDevice_MouseUp(object sender, MouseButtonEventArgs e)
 		{
 			AudioEndpoint audioEndpoint = (AudioEndpoint)_view.CurrentItem;
+			if (audioEndpoint == null)
+				return;
 
 			// Kill the audio session for the current device before switching to a new one.
 			StopAudioSession();
