@@ -5,9 +5,7 @@ using System.Windows.Controls;
 namespace RenviRel
 {
     /// <summary>
-    /// A button whose look comes from its theme style, like the other content controls. It
-    /// registers no LocTag_Bullet* properties: ContentRadioButton registers those with this type
-    /// as their owner.
+    /// A button whose look comes from its theme style, like the other content controls.
     /// </summary>
     public class ContentButton : Button
     {

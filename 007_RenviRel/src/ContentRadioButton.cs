@@ -36,11 +36,11 @@ namespace RenviRel
                     new PropertyMetadata(new PropertyChangedCallback(LocTag_ContentPropertyChanged)));
 
             LocTag_BulletCheckedContentProperty = DependencyProperty.Register(
-                "LocTag_BulletCheckedContent", typeof(string), typeof(ContentButton),
+                "LocTag_BulletCheckedContent", typeof(string), typeof(ContentRadioButton),
                     new PropertyMetadata(new PropertyChangedCallback(LocTag_BulletCheckedContentPropertyChanged)));
 
             LocTag_BulletUncheckedContentProperty = DependencyProperty.Register(
-                "LocTag_BulletUncheckedContent", typeof(string), typeof(ContentButton),
+                "LocTag_BulletUncheckedContent", typeof(string), typeof(ContentRadioButton),
                     new PropertyMetadata(new PropertyChangedCallback(LocTag_BulletUncheckedContentPropertyChanged)));
 
             // Without this override, the plain RadioButton style applies and the bullet properties

@@ -39,11 +39,14 @@ namespace RenviRel
         private void SoundRecorder_Loaded(object sender, RoutedEventArgs e)
         {
             // Template parts are found by name, so the template must name its buttons playButton
-            // and stopButton. A missing part is skipped and its button does nothing.
+            // and stopButton. A missing part is skipped and its button does nothing. Loaded runs
+            // again each time the control comes back, so each handler is removed before it is
+            // added.
             Button playButton = this.GetTemplateChild("playButton") as Button;
 
             if (playButton != null)
             {
+                playButton.Click -= new RoutedEventHandler(playButton_Click);
                 playButton.Click += new RoutedEventHandler(playButton_Click);
             }
 
@@ -52,6 +55,7 @@ namespace RenviRel
 
             if (stopButton != null)
             {
+                stopButton.Click -= new RoutedEventHandler(stopButton_Click);
                 stopButton.Click += new RoutedEventHandler(stopButton_Click);
             }
         }

@@ -330,7 +330,7 @@ namespace RenviRel
 
 			// Precalculate the Ellipse parameters for uniform distribution
 			double ellipseRadiusX, ellipseRadiusY, unitHeightInPixels, unitWidthInPixels;
-			// All sizes come from Width and Height, not from the arranged size.
+			// All sizes come from the arranged size, so a control stretched by layout draws too.
 			CalculateParametersForUniformDistribution(_numRows, _numCols, _canvasPaddingPixels,
 					_unitVerticalPaddingPixels, _unitHorizontalPaddingPixels,
 					out ellipseRadiusX, out ellipseRadiusY, out unitHeightInPixels, out unitWidthInPixels);
@@ -340,8 +340,8 @@ namespace RenviRel
 			// The slider is created before the slopes and the mask bindings, because both read
 			// _slider and the _thumbHeight it records. It is still added to the canvas last.
 			_hostCanvas = new Canvas();
-			_hostCanvas.Width = this.Width;
-			_hostCanvas.Height = this.Height;
+			_hostCanvas.Width = this.ActualWidth;
+			_hostCanvas.Height = this.ActualHeight;
 			_hostCanvas.Background = Brushes.Transparent;
 
 			// Since we want the thumb to be always over top of our backgrounds and stuff,
@@ -411,9 +411,9 @@ namespace RenviRel
 		{
 			_slider = new Slider();
 			_slider.Orientation = Orientation.Vertical;
-			_slider.Height = this.Height - _canvasPaddingPixels;
-			_slider.Width = this.Width;
-			_slider.MinWidth = this.Width;
+			_slider.Height = this.ActualHeight - _canvasPaddingPixels;
+			_slider.Width = this.ActualWidth;
+			_slider.MinWidth = this.ActualWidth;
 
 			// Bind to the Minimum
 			Binding sliderBinding2 = new Binding("Minimum");
@@ -496,8 +496,8 @@ namespace RenviRel
 			// 160, so each unit is 32 high. With ratios 0.5 and 1.0, radiusY and radiusX are both
 			// 8. Zero rows or columns divide by zero and give non-finite sizes rather than an
 			// exception.
-			double ellipseHostHeight = this.Height - (2.0 * canvasPadding) - ( (numShapeRows - 1) * unitVerticalPaddingPixels );
-			double ellipseHostWidth = this.Width - (2.0 * canvasPadding) - ( (numShapeCols - 1) * unitHorizontalPaddingPixels );
+			double ellipseHostHeight = this.ActualHeight - (2.0 * canvasPadding) - ( (numShapeRows - 1) * unitVerticalPaddingPixels );
+			double ellipseHostWidth = this.ActualWidth - (2.0 * canvasPadding) - ( (numShapeCols - 1) * unitHorizontalPaddingPixels );
 
 			// Calculate the height and width of each unit, based on the geometry we are creating
 			unitHeightInPixels = ellipseHostHeight / (1.0 * numShapeRows);
@@ -824,7 +824,7 @@ namespace RenviRel
 			// NOTE: If we are ReadOnly then we will fake it out with this function
 			LightUpSlider theSlider = sender as LightUpSlider;
 			// This tunnelling handler runs before the inner Slider sees the press, so handling it
-			// here blocks mouse input. This is the only place ReadOnly is checked.
+			// here blocks mouse input. LightUpSlider_PreviewKeyDown blocks the keys.
 			if (IsReadOnly)
 			{
 				e.Handled = true;
@@ -840,11 +840,11 @@ namespace RenviRel
 
 			// normalize from 0...1 to Max...Min
 			double mouseY = p.Y;
-			// Maps the click linearly over the full Height, ignoring padding and thumb size.
-			// Example: Height 200, y 50, range 0 to 10 gives normMouseY 0.25, normY 0.75 and value
-			// 7.5. GetPosition returns coordinates in the control's own space, so Y stays along
-			// the slider axis even when the control is rotated for Horizontal.
-			double normMouseY = mouseY / theSlider.Height;
+			// Maps the click linearly over the full ActualHeight, ignoring padding and thumb size.
+			// Example: ActualHeight 200, y 50, range 0 to 10 gives normMouseY 0.25, normY 0.75
+			// and value 7.5. GetPosition returns coordinates in the control's own space, so Y
+			// stays along the slider axis even when the control is rotated for Horizontal.
+			double normMouseY = mouseY / theSlider.ActualHeight;
 			double normY = 1.0 - normMouseY;
 
 			// get the diff between slider max and min
@@ -857,6 +857,17 @@ namespace RenviRel
 			theSlider._slider.Value = sliderValY;
 			// Marking the event handled keeps the inner Slider from also reacting to this click.
 			e.Handled = true;
+		}
+
+		private void LightUpSlider_PreviewKeyDown(object sender, KeyEventArgs e)
+		{
+			// The inner slider's arrow, page, Home and End keys change the value as a click does,
+			// so ReadOnly blocks them here too.
+			if (IsReadOnly && (e.Key == Key.Up || e.Key == Key.Down || e.Key == Key.Left || e.Key == Key.Right ||
+			                   e.Key == Key.PageUp || e.Key == Key.PageDown || e.Key == Key.Home || e.Key == Key.End))
+			{
+				e.Handled = true;
+			}
 		}
 
 		protected bool IsInsideThumb(Point clickedPoint)

@@ -236,8 +236,8 @@ namespace RenviRel
             _meterDropShadowEffect.Direction = 180;
             _meterDropShadowEffect.ShadowDepth = 10;
 
-            // UseMasterVolume starts true, so a new meter always polls and always gets the default
-            // playback device.
+            // UseMasterVolume starts true, so a new meter always polls and always looks for the
+            // default playback device.
             if (UseMasterVolume)
             {
                 // The timer starts before the device is fetched. Tick is dispatched on this
@@ -246,9 +246,19 @@ namespace RenviRel
                 SetupPollingTimer();
 
                 MMDeviceEnumerator deviceEnumerator = new MMDeviceEnumerator();
-                _defaultRenderDevice = deviceEnumerator.GetDefaultAudioEndpoint(EDataFlow.eRender, ERole.eMultimedia);
-                _defaultRenderDevice.AudioEndpointVolume.OnVolumeNotification += new AudioEndpointVolumeNotificationDelegate(AudioEndpointVolume_OnVolumeNotification);
+                try
+                {
+                    _defaultRenderDevice = deviceEnumerator.GetDefaultAudioEndpoint(EDataFlow.eRender, ERole.eMultimedia);
+                    _defaultRenderDevice.AudioEndpointVolume.OnVolumeNotification += new AudioEndpointVolumeNotificationDelegate(AudioEndpointVolume_OnVolumeNotification);
+                }
+                catch (System.Runtime.InteropServices.COMException)
+                {
+                    // No playback endpoint: the meter has no master volume to show.
+                }
             }
+
+            this.Loaded += new RoutedEventHandler(VUMeter_Loaded);
+            this.Unloaded += new RoutedEventHandler(VUMeter_Unloaded);
         }
 
         #endregion
@@ -348,9 +358,36 @@ namespace RenviRel
             }
         }
 
-        void timex_Tick(object sender, EventArgs e)
+        /// <summary>
+        /// A meter taken out of its window stops polling and lets go of the device's volume
+        /// notification, which would keep it alive; Loaded takes both up again when it comes back.
+        /// </summary>
+        private void VUMeter_Unloaded(object sender, RoutedEventArgs e)
+        {
+            _timex.Stop();
+            if (_defaultRenderDevice != null)
+            {
+                _defaultRenderDevice.AudioEndpointVolume.OnVolumeNotification -= new AudioEndpointVolumeNotificationDelegate(AudioEndpointVolume_OnVolumeNotification);
+            }
+        }
+
+        private void VUMeter_Loaded(object sender, RoutedEventArgs e)
         {
             if (UseMasterVolume)
+            {
+                _timex.Start();
+            }
+            if (_defaultRenderDevice != null)
+            {
+                // Removing first keeps the first Loaded from attaching it a second time.
+                _defaultRenderDevice.AudioEndpointVolume.OnVolumeNotification -= new AudioEndpointVolumeNotificationDelegate(AudioEndpointVolume_OnVolumeNotification);
+                _defaultRenderDevice.AudioEndpointVolume.OnVolumeNotification += new AudioEndpointVolumeNotificationDelegate(AudioEndpointVolume_OnVolumeNotification);
+            }
+        }
+
+        void timex_Tick(object sender, EventArgs e)
+        {
+            if (UseMasterVolume && _defaultRenderDevice != null)
             {
                 MeterLevelScalar = _defaultRenderDevice.AudioMeterInformation.MasterPeakValue;    
             }

@@ -65,8 +65,9 @@ namespace RenviRel
             if (values[0] == null)
                 return new Point(0.0, 0.0);
 
-            // UnsetValue arrives before the binding resolves. The origin stands in until then.
-            if (values[0] == DependencyProperty.UnsetValue)
+            // UnsetValue arrives before a binding resolves. The origin stands in until all of
+            // them have.
+            if (Array.IndexOf(values, DependencyProperty.UnsetValue) >= 0)
                 return new Point(0.0, 0.0);
 
 
