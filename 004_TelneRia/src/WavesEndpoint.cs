@@ -2466,9 +2466,9 @@ namespace TelneRia
 
             // whether we succeed or fail set our vars to zero
             m_wavesHandles.WAVESFXdb = IntPtr.Zero;
-            // Handles are zeroed even when an uninitialize call failed. After this
-            // the engine handles are no longer reachable from this object, and later calls through
-            // the non-_gen methods pass IntPtr.Zero.
+            // Handles are zeroed even when an uninitialize call failed. After this the engine
+            // handles are no longer reachable from this object, and later calls through the
+            // non-_gen methods pass IntPtr.Zero.
             m_wavesHandles.WAVESFXeq = IntPtr.Zero;
             m_wavesHandles.WAVESFXdvreq = IntPtr.Zero;
             m_wavesHandles.WAVESFXdvr = IntPtr.Zero;
