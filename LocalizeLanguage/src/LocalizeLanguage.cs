@@ -273,7 +273,7 @@ namespace LocalizeLanguage
         {
             // True means every row was added. False means a row had a null or duplicate tag, or
             // the read stopped on an exception.
-            bool allAnythingWrong = true;
+            bool allRowsAdded = true;
             String strKey;
 
             System.Reflection.Assembly assem = System.Reflection.Assembly.GetExecutingAssembly();
@@ -330,14 +330,14 @@ namespace LocalizeLanguage
                             {
                                 Console.WriteLine("key null or empty? key = {0}", strKey);
                                 Console.WriteLine(e);
-                                allAnythingWrong = false;
+                                allRowsAdded = false;
                             }
                             catch (ArgumentException e)
                             {
                                 Console.WriteLine( "An element with the same key ({0}) "
                                         + "may already exist in dictionary", strKey);
                                 Console.WriteLine(e);
-                                allAnythingWrong = false;
+                                allRowsAdded = false;
                             }
                         }
                     }
@@ -346,7 +346,7 @@ namespace LocalizeLanguage
             catch (Exception exp)
             {
                 Console.WriteLine("InitializeDictionary() - Exception caught: " + exp);
-                allAnythingWrong = false;
+                allRowsAdded = false;
             }
             finally
             {
@@ -361,7 +361,7 @@ namespace LocalizeLanguage
                     reader.Close();
                 }
             }
-            return allAnythingWrong;
+            return allRowsAdded;
         }
 
         /// <summary>
@@ -562,7 +562,7 @@ namespace LocalizeLanguage
         public const string el_GR = "00000408";
         public const string en_GB = "00000809";
         public const string en_US = "00000409";
-        public const string en_IR = "00001809";
+        public const string en_IE = "00001809";
         public const string es_ES = "00000c0a";
         public const string es_MX = "0000080a";
         public const string fi_FI = "0000040b";
