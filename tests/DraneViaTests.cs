@@ -20,11 +20,11 @@ namespace ClapTests
             MMDeviceEnumerator en = new MMDeviceEnumerator();
             List<EDataFlow> changes = new List<EDataFlow>();
             en.OnDefaultDeviceChangedNotification += data => changes.Add(data.DataFlow);
-            using (Lspp lspp = new Lspp())
+            using (MicBoostController controller = new MicBoostController())
             {
-                Assert.Equal(0, lspp.SetDefaultDevice(en.GetDevice(Devices.Hdmi), ERole.eMultimedia));
+                Assert.Equal(0, controller.SetDefaultDevice(en.GetDevice(Devices.Hdmi), ERole.eMultimedia));
                 // Windows makes only an active endpoint the default.
-                Assert.NotEqual(0, lspp.SetDefaultDevice(en.GetDevice(Devices.Headphones), ERole.eMultimedia));
+                Assert.NotEqual(0, controller.SetDefaultDevice(en.GetDevice(Devices.Headphones), ERole.eMultimedia));
             }
             Assert.Equal(Devices.Hdmi, en.GetDefaultAudioEndpoint(EDataFlow.eRender, ERole.eMultimedia).ID);
             Assert.Equal(Devices.Speakers, en.GetDefaultAudioEndpoint(EDataFlow.eRender, ERole.eConsole).ID);
@@ -38,19 +38,19 @@ namespace ClapTests
             MMDeviceEnumerator en = new MMDeviceEnumerator();
             MMDevice mic = en.GetDevice(Devices.Microphone);
             float min, max, step, level;
-            using (Lspp lspp = new Lspp())
+            using (MicBoostController controller = new MicBoostController())
             {
-                Assert.Equal(0, lspp.GetMicBoostLevelRange(mic, &min, &max, &step));
+                Assert.Equal(0, controller.GetMicBoostLevelRange(mic, &min, &max, &step));
                 Assert.Equal(new[] { 0f, 30f, 10f }, new[] { min, max, step });
-                Assert.Equal(0, lspp.SetMicBoostLevel(mic, 18f));
-                Assert.Equal(0, lspp.GetCurrentMicBoostLevel(en.GetDevice(Devices.Microphone), &level));
+                Assert.Equal(0, controller.SetMicBoostLevel(mic, 18f));
+                Assert.Equal(0, controller.GetCurrentMicBoostLevel(en.GetDevice(Devices.Microphone), &level));
                 Assert.Equal(20f, level);
 
                 MMDevice usb = en.GetDevice(Devices.UsbMicrophone);
-                Assert.Equal(0, lspp.GetMicBoostLevelRange(usb, &min, &max, &step));
+                Assert.Equal(0, controller.GetMicBoostLevelRange(usb, &min, &max, &step));
                 Assert.Equal(new[] { 0f, 0f }, new[] { min, max });
-                Assert.NotEqual(0, lspp.SetMicBoostLevel(usb, 10f));
-                Assert.NotEqual(0, lspp.GetCurrentMicBoostLevel((MMDevice)null, &level));
+                Assert.NotEqual(0, controller.SetMicBoostLevel(usb, 10f));
+                Assert.NotEqual(0, controller.GetCurrentMicBoostLevel((MMDevice)null, &level));
             }
         }
 
@@ -60,20 +60,20 @@ namespace ClapTests
             AudioHost.Reset();
             MMDeviceEnumerator en = new MMDeviceEnumerator();
             List<object> contexts = new List<object>();
-            using (Lspp lspp = new Lspp())
+            using (MicBoostController controller = new MicBoostController())
             {
-                lspp.OnAudioEndpointPropertyChanged += (pid, context) => contexts.Add(context);
-                Assert.False(lspp.IsDeviceRegistered(en.GetDevice(Devices.Microphone)));
-                Assert.Equal(0, lspp.RegisterMicBoostLevelNotifications(en.GetDevice(Devices.Microphone)));
-                Assert.True(lspp.IsDeviceRegistered(en.GetDevice(Devices.Microphone)));
+                controller.OnAudioEndpointPropertyChanged += (pid, context) => contexts.Add(context);
+                Assert.False(controller.IsDeviceRegistered(en.GetDevice(Devices.Microphone)));
+                Assert.Equal(0, controller.RegisterMicBoostLevelNotifications(en.GetDevice(Devices.Microphone)));
+                Assert.True(controller.IsDeviceRegistered(en.GetDevice(Devices.Microphone)));
 
                 // The user changes the boost in Windows' own sound settings.
                 Guid settings = Guid.NewGuid();
                 en.GetDevice(Devices.Microphone).MicrophoneBoost.SetLevel(30f, settings);
                 Assert.Equal(new object[] { settings }, contexts);
 
-                Assert.Equal(0, lspp.UnregisterMicBoostLevelNotifications(en.GetDevice(Devices.Microphone)));
-                Assert.False(lspp.IsDeviceRegistered(en.GetDevice(Devices.Microphone)));
+                Assert.Equal(0, controller.UnregisterMicBoostLevelNotifications(en.GetDevice(Devices.Microphone)));
+                Assert.False(controller.IsDeviceRegistered(en.GetDevice(Devices.Microphone)));
                 en.GetDevice(Devices.Microphone).MicrophoneBoost.SetLevel(0f, settings);
                 Assert.Single(contexts);
             }
@@ -143,11 +143,11 @@ namespace ClapTests
         [Fact]
         public void AcceptsTheFourSampleRates()
         {
-            using (Lspp lspp = new Lspp())
+            using (MicBoostController controller = new MicBoostController())
             {
-                Assert.True(lspp.IsValidSampleRate(44100));
-                Assert.True(lspp.IsValidSampleRate(192000));
-                Assert.False(lspp.IsValidSampleRate(22050));
+                Assert.True(controller.IsValidSampleRate(44100));
+                Assert.True(controller.IsValidSampleRate(192000));
+                Assert.False(controller.IsValidSampleRate(22050));
             }
         }
 

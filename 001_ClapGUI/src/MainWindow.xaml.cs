@@ -54,7 +54,7 @@ namespace ClapGUI
 
 		public UserControl[] _pages;
 
-		public DraneVia.Lspp m_lodgepp = new DraneVia.Lspp();
+		public DraneVia.MicBoostController m_lodgepp = new DraneVia.MicBoostController();
 		#endregion public members
 
 		#region private members

@@ -193,7 +193,7 @@ namespace DraneVia
             }
         }
 
-        protected void raise_OnAudioEndpointPropertyChanged(uint dwSenderProcessId, ValueType guidEventContext)
+        protected void RaiseAudioEndpointPropertyChanged(uint dwSenderProcessId, ValueType guidEventContext)
         {
             // The delegate is copied to a local so that an unsubscribe between the null check and
             // the call cannot leave the invoke on null.
@@ -251,10 +251,10 @@ namespace DraneVia
                 CAudioEndpointVolumeCallback* callback = m_pEPVolEvents;
                 if (callback != null)
                 {
-                    Module1.DestroyVolumeCallback(callback);
-                    Module1.delete(callback);
+                    NativeMethods.DestroyVolumeCallback(callback);
+                    NativeMethods.Free(callback);
                 }
-                Module1.CoUninitialize();
+                NativeMethods.CoUninitialize();
                 _disposed = true;
             }
         }

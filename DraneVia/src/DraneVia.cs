@@ -23,7 +23,7 @@ internal struct HandleWrapper
 
     public static unsafe void FreeHandle(HandleWrapper* handle)
     {
-        Module1.ReleaseHandle(handle);
+        NativeMethods.ReleaseHandle(handle);
     }
 }
 
@@ -63,7 +63,7 @@ namespace DraneVia
             _allowRecording = false;
             _streamOnly = false;
             _disposed = false;
-            Module1.CoInitializeEx(null, 2u); // COINIT_APARTMENTTHREADED
+            NativeMethods.CoInitializeEx(null, 2u); // COINIT_APARTMENTTHREADED
             // A named mutex is shared by every process that opens the same name, so recorder
             // instances in other processes serialize on it too.
             _recordingMutex = new Mutex(false, "Recording Mutex");
@@ -299,7 +299,7 @@ namespace DraneVia
                 {
                     _recordingThread.Join();
                 }
-                Module1.CoUninitialize();
+                NativeMethods.CoUninitialize();
                 ReleaseNative();
                 _disposed = true;
             }
@@ -330,7 +330,7 @@ namespace DraneVia
         {
             m_registeredMicBoostDevices = new List<MMDevice>();
             m_registeredMicBoostIParts = new ArrayList();
-            Module1.CoInitializeEx(null, 2u); // COINIT_APARTMENTTHREADED
+            NativeMethods.CoInitializeEx(null, 2u); // COINIT_APARTMENTTHREADED
             m_pEPVolEvents = (CAudioEndpointVolumeCallback*)Marshal.AllocHGlobal(sizeof(CAudioEndpointVolumeCallback));
             m_pEPVolEvents->controller = GCHandle.ToIntPtr(GCHandle.Alloc(this, GCHandleType.Weak));
         }
@@ -402,7 +402,7 @@ namespace DraneVia
                     GCHandle part = GCHandle.FromIntPtr(coupler._pBoost->part);
                     ((AudioVolumeLevel)part.Target).OnControlChange -= OnBoostControlChange;
                     part.Free();
-                    Module1.delete(coupler._pBoost);
+                    NativeMethods.Free(coupler._pBoost);
                     m_registeredMicBoostIParts.Remove(coupler);
                     RemoveRegisteredBoostDevice(theDevice);
                     return 0;
@@ -413,14 +413,7 @@ namespace DraneVia
 
         private void OnBoostControlChange(uint dwSenderProcessId, Guid guidEventContext)
         {
-            raise_OnAudioEndpointPropertyChanged(dwSenderProcessId, guidEventContext);
+            RaiseAudioEndpointPropertyChanged(dwSenderProcessId, guidEventContext);
         }
-    }
-
-    /// <summary>
-    /// The mic boost and default device controller under the name the program uses.
-    /// </summary>
-    public class Lspp : MicBoostController
-    {
     }
 }

@@ -8,7 +8,7 @@ using System.Runtime.InteropServices;
 /// The module's own functions: COM apartment set-up (ole32), the gcroot release and the
 /// teardown of the native volume callback.
 /// </summary>
-internal static unsafe class Module1
+internal static unsafe class NativeMethods
 {
     [DllImport("ole32.dll")]
     public static extern int CoInitializeEx(void* pvReserved, uint dwCoInit);
@@ -30,7 +30,7 @@ internal static unsafe class Module1
         callback->controller = IntPtr.Zero;
     }
 
-    public static void delete(void* p)
+    public static void Free(void* p)
     {
         Marshal.FreeHGlobal(new IntPtr(p));
     }
