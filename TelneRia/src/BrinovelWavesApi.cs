@@ -349,9 +349,9 @@ namespace TelneRia
             cRegIo.ResetAudioSubKey();            
         }
        
-        private void UnInitWavesEndpoint(WavesEndpoint wEndy)
+        private void UnInitWavesEndpoint(WavesEndpoint wavesEndpoint)
         {
-            wEndy.UnInitializeWaves();
+            wavesEndpoint.UnInitializeWaves();
         }
 
         /// <summary>
@@ -365,17 +365,17 @@ namespace TelneRia
             {
                 return false;
             }
-            WavesEndpoint wEndy;
+            WavesEndpoint wavesEndpoint;
             if (theDevice.DataFlow == EDataFlow.eRender)
             {
-                wEndy = m_wavesRenderEndpoints[theIndex];
+                wavesEndpoint = m_wavesRenderEndpoints[theIndex];
             }
             else
             {
-                wEndy = m_wavesCaptureEndpoints[theIndex];
+                wavesEndpoint = m_wavesCaptureEndpoints[theIndex];
             }
 
-            return wEndy.IsValidWavesEndpoint();
+            return wavesEndpoint.IsValidWavesEndpoint();
         }
 
         /// <summary>
@@ -414,10 +414,10 @@ namespace TelneRia
             }
         }
 
-        private void InitWavesEndpoint(WavesEndpoint wEndy)
+        private void InitWavesEndpoint(WavesEndpoint wavesEndpoint)
         {            
-            wEndy.InitializeWaves();
-            SetCurrentWavesIndex(wEndy.DataFlow);
+            wavesEndpoint.InitializeWaves();
+            SetCurrentWavesIndex(wavesEndpoint.DataFlow);
         }
 
         /// <summary>
@@ -459,7 +459,7 @@ namespace TelneRia
 
         private WavesEndpoint FindExistingWavesEndpoint(MMDevice theDevice)
         {
-            WavesEndpoint wEndy = null;;
+            WavesEndpoint wavesEndpoint = null;
 
             int index = FindExistingDeviceIndex(theDevice);
             if ( index == -1 )
@@ -469,13 +469,13 @@ namespace TelneRia
 
             if (theDevice.DataFlow == EDataFlow.eCapture)
             {
-                wEndy = m_wavesCaptureEndpoints[index];
+                wavesEndpoint = m_wavesCaptureEndpoints[index];
             }
             else
             {
-                wEndy = m_wavesRenderEndpoints[index];
+                wavesEndpoint = m_wavesRenderEndpoints[index];
             }
-            return wEndy;
+            return wavesEndpoint;
         }
         
         /// <summary>
@@ -488,7 +488,7 @@ namespace TelneRia
             StringBuilder sbMa3Key;
             string strMa3KeyValueName = "MA3";
             string strMa3KeyValue = null;
-            bool bMa3KeyDetectd = false;
+            bool bMa3KeyDetected = false;
 
             sbMa3Key = new StringBuilder(String.Empty);
 
@@ -498,10 +498,10 @@ namespace TelneRia
 
             if ((strMa3KeyValue != null) && (strMa3KeyValue == "1"))
             {
-                bMa3KeyDetectd = true;
+                bMa3KeyDetected = true;
             }
 
-            return bMa3KeyDetectd;
+            return bMa3KeyDetected;
         }
 
         public Boolean IsMAXXVoiceProEnabled()
@@ -510,7 +510,7 @@ namespace TelneRia
             StringBuilder sbMaxxVoiceProKey;
             string strMaxxVoiceProKeyValueName = "MVP";
             string strMaxxVoiceProKeyValue = null;
-            bool nbMaxxVoiceProKeyDetected = false;
+            bool bMaxxVoiceProKeyDetected = false;
 
             sbMaxxVoiceProKey = new StringBuilder(String.Empty);
 
@@ -520,10 +520,10 @@ namespace TelneRia
 
             if ((strMaxxVoiceProKeyValue != null) && (strMaxxVoiceProKeyValue == "1"))
             {
-                nbMaxxVoiceProKeyDetected = true;
+                bMaxxVoiceProKeyDetected = true;
             }
 
-            return nbMaxxVoiceProKeyDetected;
+            return bMaxxVoiceProKeyDetected;
         }
 
         public Boolean IsPelbeniaEnabled()
@@ -558,21 +558,21 @@ namespace TelneRia
             int theIndex = FindExistingDeviceIndex(theDevice);
             if (theIndex != -1)
             {
-                WavesEndpoint wEndy;
+                WavesEndpoint wavesEndpoint;
                 if( theDevice.DataFlow == EDataFlow.eCapture )
                 {
-                    wEndy = m_wavesCaptureEndpoints[ theIndex ];
+                    wavesEndpoint = m_wavesCaptureEndpoints[ theIndex ];
                 }
                 else
                 {
-                   wEndy = m_wavesRenderEndpoints[ theIndex ];
+                   wavesEndpoint = m_wavesRenderEndpoints[ theIndex ];
                 }
                 
                 try
                 {
                     // Passes the address of a local, so the engine writes straight into
                     // iActiveSoundMode; a null pointer skips the other output.
-                    wEndy.WavesPreset_GetActiveTorritix(true, null, &iActiveSoundMode);
+                    wavesEndpoint.WavesPreset_GetActiveTorritix(true, null, &iActiveSoundMode);
                 }
                 catch (Exception ex)
                 {
@@ -591,10 +591,10 @@ namespace TelneRia
         {
             int iOutputType = -1;   //Default
             
-            WavesEndpoint wEndy = FindExistingWavesEndpoint(theDevice);
-            if ( wEndy != null )
+            WavesEndpoint wavesEndpoint = FindExistingWavesEndpoint(theDevice);
+            if ( wavesEndpoint != null )
             {
-                wEndy.WavesPreset_GetActiveEQ(false, &iOutputType, null);
+                wavesEndpoint.WavesPreset_GetActiveEQ(false, &iOutputType, null);
             }
 
             return iOutputType;
@@ -605,13 +605,13 @@ namespace TelneRia
         /// </summary>
         public void UpdateParameter(MMDevice theDevice, eWavesParams wavesCommand, int iValue, bool bMAXXVoiceProMicEnable, bool bMAXXVoiceProMicBeamEnable, eWavesMVPSubtypes theMvpSubType, bool bMaxxAudioEnable, bool bMaxxVolumeEnable, bool bWavesLevelerEnable, eWavesSubtypes wavesLevelerMode)
         {
-            WavesEndpoint wEndy = FindExistingWavesEndpoint(theDevice);
-            if (wEndy == null)
+            WavesEndpoint wavesEndpoint = FindExistingWavesEndpoint(theDevice);
+            if (wavesEndpoint == null)
             {
                 return;
             }
 
-            wEndy.UpdateParameter(wavesCommand, iValue, bMAXXVoiceProMicEnable, bMAXXVoiceProMicBeamEnable, theMvpSubType, bMaxxAudioEnable, bMaxxVolumeEnable, bWavesLevelerEnable, wavesLevelerMode);
+            wavesEndpoint.UpdateParameter(wavesCommand, iValue, bMAXXVoiceProMicEnable, bMAXXVoiceProMicBeamEnable, theMvpSubType, bMaxxAudioEnable, bMaxxVolumeEnable, bWavesLevelerEnable, wavesLevelerMode);
         }
 
     }
