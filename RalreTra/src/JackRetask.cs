@@ -304,7 +304,7 @@ namespace RalreTra
             StringBuilder sbTempStr;
             string sTempStr = null;
             string sCS420xString = @"\cs420x";
-            string sFinalSting = "";
+            string sFinalString = "";
             int iNumOfDrivers = 0;
 
             // SYSTEM\CurrentControlSet\Control\Class\{4d36e96c-e325-11ce-bfc1-08002be10318}
@@ -354,24 +354,24 @@ namespace RalreTra
                 // If it exists then this is the correct driver key.
                 if (null != sTempStr)
                 {
-                    sFinalSting = sbTempStr.ToString();
+                    sFinalString = sbTempStr.ToString();
                     // This path stays relative and is used for value reads; the copy with
                     // BaseRegistryKey in front is the one the change monitor watches. If no driver
                     // matches, this stays null and _sDriverKeyForPlugState is set to an empty
                     // string.
-                    this._sDriverControlClassKey = sFinalSting;
+                    this._sDriverControlClassKey = sFinalString;
                     //SYSTEM\CurrentControlSet\Control\Class\{4d36e96c-e325-11ce-bfc1-08002be10318}\0009\cs420x
                     sbTempStr = new StringBuilder(string.Empty);
                     sbTempStr.Append(_crioRegistryObject.BaseRegistryKey);
                     sbTempStr.Append(@"\");
-                    sbTempStr.Append(sFinalSting);
-                    sFinalSting = sbTempStr.ToString();
+                    sbTempStr.Append(sFinalString);
+                    sFinalString = sbTempStr.ToString();
                     break;
                 }
             }
             // write the registry path to the driver key that will be read to
             // determine plug state.
-            this._sDriverKeyForPlugState = sFinalSting;
+            this._sDriverKeyForPlugState = sFinalString;
         }
 
         public void InitUnplugMonitor()

@@ -237,7 +237,7 @@ namespace RalreTra
         private int RealValue;
 
         //This is bound to app.cs in delegate to deal with multiple threads in WPF etc.
-        private BrinovelUIAndreaMessageDelegate u;
+        private BrinovelUIAndreaMessageDelegate m_activateEventHandlers;
         #endregion
 
         #region Private Variables to detect OS version to call 64/32 bit binaries
@@ -328,48 +328,48 @@ namespace RalreTra
         }
 
         /// <summary>
-        /// Explicit accessors replace the compiler-generated event field. Handlers are stored in u,
-        /// which FireEvent reads directly.
+        /// Explicit accessors replace the compiler-generated event field. Handlers are stored in
+        /// m_activateEventHandlers, which FireEvent reads directly.
         /// </summary>
         public event BrinovelUIAndreaMessageDelegate ActivateEvent
         {
             add
             {
-                BrinovelUIAndreaMessageDelegate Oldu;
-                BrinovelUIAndreaMessageDelegate Newu;
+                BrinovelUIAndreaMessageDelegate oldHandlers;
+                BrinovelUIAndreaMessageDelegate newHandlers;
 
-                // This is a lock-free add. If another thread changed u between the read and the
-                // exchange, CompareExchange returns the newer value and the loop retries with it.
-                // Combining with a null Oldu yields value itself.
+                // This is a lock-free add. If another thread changed m_activateEventHandlers between
+                // the read and the exchange, CompareExchange returns the newer value and the loop
+                // retries with it. Combining with a null oldHandlers yields value itself.
                 do
                 {
-                    Oldu = u;
-                    Newu = (BrinovelUIAndreaMessageDelegate)Delegate.Combine(Oldu, value);
+                    oldHandlers = m_activateEventHandlers;
+                    newHandlers = (BrinovelUIAndreaMessageDelegate)Delegate.Combine(oldHandlers, value);
                 }
-                while (Interlocked.CompareExchange(ref u, Newu, Oldu) != Oldu);
+                while (Interlocked.CompareExchange(ref m_activateEventHandlers, newHandlers, oldHandlers) != oldHandlers);
             }
 
             remove
             {
-                BrinovelUIAndreaMessageDelegate Oldu;
-                BrinovelUIAndreaMessageDelegate Newu;
+                BrinovelUIAndreaMessageDelegate oldHandlers;
+                BrinovelUIAndreaMessageDelegate newHandlers;
 
-                // This uses the same retry scheme as add. Removing the last handler leaves u null,
-                // which FireEvent checks. Removing a handler that was never added leaves u
-                // unchanged.
+                // This uses the same retry scheme as add. Removing the last handler leaves
+                // m_activateEventHandlers null, which FireEvent checks. Removing a handler that was
+                // never added leaves m_activateEventHandlers unchanged.
                 do
                 {
-                    Oldu = u;
-                    Newu = (BrinovelUIAndreaMessageDelegate)Delegate.Remove(Oldu, value);
+                    oldHandlers = m_activateEventHandlers;
+                    newHandlers = (BrinovelUIAndreaMessageDelegate)Delegate.Remove(oldHandlers, value);
                 }
-                while (Interlocked.CompareExchange(ref u, Newu, Oldu) != Oldu);
+                while (Interlocked.CompareExchange(ref m_activateEventHandlers, newHandlers, oldHandlers) != oldHandlers);
             }
         }
 
         //We need to use this when we integrate with WPF, visual C#, etc.  Ensures thread safety.
         public void FireEvent()
         {
-            BrinovelUIAndreaMessageDelegate func = u; //Copy to a temporary variable to be thread-safe.
+            BrinovelUIAndreaMessageDelegate func = m_activateEventHandlers; //Copy to a temporary variable to be thread-safe.
             if (func != null)
                 func(RealType, RealValue);
         }
