@@ -152,19 +152,19 @@ namespace RenviRel
         /// <summary>
         /// Interval for the polling timer
         /// </summary>
-        DispatcherTimer _timex = new DispatcherTimer();
+        DispatcherTimer _pollingTimer = new DispatcherTimer();
         public int PollingIntervalMs
         {
             get
             {
                 // return it as a whole number, just for display
-                return (int)_timex.Interval.TotalMilliseconds;
+                return (int)_pollingTimer.Interval.TotalMilliseconds;
             }
             set
             {
-                if (_timex != null)
+                if (_pollingTimer != null)
                 {
-                    _timex.Interval = TimeSpan.FromMilliseconds(value);
+                    _pollingTimer.Interval = TimeSpan.FromMilliseconds(value);
                     OnPropertyChanged("PollingIntervalMs");
                 }
             }
@@ -301,9 +301,9 @@ namespace RenviRel
                 {
                     SetupPollingTimer();
                 }
-                else if (_timex != null && _timex.IsEnabled)
+                else if (_pollingTimer != null && _pollingTimer.IsEnabled)
                 {
-                    _timex.Stop();
+                    _pollingTimer.Stop();
                 }
 
                 OnPropertyChanged("UseMasterVolume");
@@ -323,12 +323,12 @@ namespace RenviRel
         private void SetupPollingTimer()
         {
             // Each call resets the interval to 1 ms, replacing any PollingIntervalMs set before.
-            _timex.Interval = TimeSpan.FromMilliseconds(1);
+            _pollingTimer.Interval = TimeSpan.FromMilliseconds(1);
             // Removing first keeps Tick from being attached twice when this runs from both the
             // constructor and the UseMasterVolume setter.
-            _timex.Tick -= new EventHandler(timex_Tick);
-            _timex.Tick += new EventHandler(timex_Tick);
-            _timex.Start();
+            _pollingTimer.Tick -= new EventHandler(pollingTimer_Tick);
+            _pollingTimer.Tick += new EventHandler(pollingTimer_Tick);
+            _pollingTimer.Start();
         }
 
         protected bool MeetsOrExceedsPeakThreshold(float fVal, bool bExceedsOnly)
@@ -364,7 +364,7 @@ namespace RenviRel
         /// </summary>
         private void VUMeter_Unloaded(object sender, RoutedEventArgs e)
         {
-            _timex.Stop();
+            _pollingTimer.Stop();
             if (_defaultRenderDevice != null)
             {
                 _defaultRenderDevice.AudioEndpointVolume.OnVolumeNotification -= new AudioEndpointVolumeNotificationDelegate(AudioEndpointVolume_OnVolumeNotification);
@@ -375,7 +375,7 @@ namespace RenviRel
         {
             if (UseMasterVolume)
             {
-                _timex.Start();
+                _pollingTimer.Start();
             }
             if (_defaultRenderDevice != null)
             {
@@ -385,7 +385,7 @@ namespace RenviRel
             }
         }
 
-        void timex_Tick(object sender, EventArgs e)
+        void pollingTimer_Tick(object sender, EventArgs e)
         {
             if (UseMasterVolume && _defaultRenderDevice != null)
             {
