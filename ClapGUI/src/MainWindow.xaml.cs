@@ -54,13 +54,13 @@ namespace ClapGUI
 
 		public UserControl[] _pages;
 
-		public DraneVia.MicBoostController m_lodgepp = new DraneVia.MicBoostController();
+		public DraneVia.MicBoostController m_micBoostController = new DraneVia.MicBoostController();
 		#endregion public members
 
 		#region private members
 		private Point _originalClickPos = new Point(0, 0);
 		private int _currentPage;
-		private int _scrollSensitivityPixels = 100;
+		private int _scrollSensitivityPixels = ClapDefines.cPageTransitionSwipeSensitivityPixels;
 
 		private bool _hasInit = true;
 
@@ -129,12 +129,12 @@ namespace ClapGUI
 		{
             if (_allEndpoints != null && _allEndpoints.SendVerbs != null && _allEndpoints.SendVerbs.Enabled)
             {
-                // The L20 is powered down while SendVerbs is still usable, before m_lodgepp is
-                // disposed and the window closes.
+                // The L20 is powered down while SendVerbs is still usable, before
+                // m_micBoostController is disposed and the window closes.
                 _allEndpoints.SendVerbs.PowerDownL20();
             }
 
-			m_lodgepp.Dispose();
+			m_micBoostController.Dispose();
 
 			// The flag is set before Close so that Window_Closed does not dispose the tray icon a
 			// second time.
@@ -405,8 +405,8 @@ namespace ClapGUI
 			// Assign an action to the double-click event and
 			// also set up a custom popup that appears on left-click.
 			// NOTE: Menus appear on right-click by default
-			_taskbarIcon.DoubleClickCommand   = (ICommand)new DoubleClickHandler(this);
-			_taskbarIcon.TrayPopup              = (UIElement)new TrayIconPopupControl();
+			_taskbarIcon.DoubleClickCommand   = new DoubleClickHandler(this);
+			_taskbarIcon.TrayPopup              = new TrayIconPopupControl();
 			// The window hides itself before it loads, so the icon is made here.
 			_taskbarIcon.ForceCreate(false);
 		}
@@ -641,7 +641,7 @@ namespace ClapGUI
 				return PageTransitionType.None;
 			}
 
-			Point currentPos = (e as MouseEventArgs).GetPosition(this);
+			Point currentPos = e.GetPosition(this);
 
 			// Dragging right by at least _scrollSensitivityPixels gives Slide, dragging left gives
 			// Push, and anything shorter gives None. With the default of 100 and a press at X=300,
@@ -649,7 +649,7 @@ namespace ClapGUI
 			// (190+100=290 <= 300). A release strictly between 200 and 400 gives None.
 			if (currentPos.X - _scrollSensitivityPixels >= _originalClickPos.X)
 				return PageTransitionType.Slide;
-			else if ((e as MouseEventArgs).GetPosition(this).X + _scrollSensitivityPixels <= _originalClickPos.X)
+			else if (e.GetPosition(this).X + _scrollSensitivityPixels <= _originalClickPos.X)
 				return PageTransitionType.Push;
 
 			return PageTransitionType.None;
@@ -662,7 +662,7 @@ namespace ClapGUI
 
 			// A release over the bottom row (the navigation LEDs) is not treated as a swipe. That
 			// row's click and touch handlers handle it instead.
-			if ((e as MouseEventArgs).GetPosition(this).Y > MainGrid.ActualHeight-LEDNavigationPageHeight)
+			if (e.GetPosition(this).Y > MainGrid.ActualHeight-LEDNavigationPageHeight)
 			{
 				return false;
 			}
@@ -674,7 +674,7 @@ namespace ClapGUI
 		{
 			// The top row holds the minimize and close buttons. Presses there drag the window
 			// rather than arming a swipe.
-			if ((e as MouseEventArgs).GetPosition(this).Y < MainGrid.RowDefinitions[0].ActualHeight)
+			if (e.GetPosition(this).Y < MainGrid.RowDefinitions[0].ActualHeight)
 			{
 				return true;
 			}
@@ -723,9 +723,9 @@ namespace ClapGUI
 		{
 			if (e.PropertyName == "OpenProgressPopup")
 			{
-				RalreTra.SendVerbsForL20 sender_ = sender as RalreTra.SendVerbsForL20;
+				RalreTra.SendVerbsForL20 sendVerbs = sender as RalreTra.SendVerbsForL20;
 				
-				if (sender_.OpenProgressPopup)
+				if (sendVerbs.OpenProgressPopup)
 				{
 					if (_allEndpoints != null && _allEndpoints.SendVerbs != null && _allEndpoints.SendVerbs.Enabled)
 					{
@@ -735,10 +735,10 @@ namespace ClapGUI
 						_allEndpoints.SendVerbs.IsAppStartUp = true;
 
 						// create the send verbs sentinel wait progress popup bar
-						SendVerbsProgress sendVerbsProgress_ = new SendVerbsProgress();
+						SendVerbsProgress sendVerbsProgress = new SendVerbsProgress();
 
 						// The balloon closes itself after 30000 ms (30 s).
-						_taskbarIcon.ShowCustomBalloon(sendVerbsProgress_, System.Windows.Controls.Primitives.PopupAnimation.Slide, 30000);
+						_taskbarIcon.ShowCustomBalloon(sendVerbsProgress, System.Windows.Controls.Primitives.PopupAnimation.Slide, 30000);
 					}
 				}
 			}
@@ -782,7 +782,7 @@ namespace ClapGUI
 			// move the swipe origin.
 			if (!IsInPageTitleArea(e) && !_pageTransitionArmed)
 			{
-				_originalClickPos.X = (e as MouseButtonEventArgs).GetPosition(this).X;
+				_originalClickPos.X = e.GetPosition(this).X;
 				_pageTransitionArmed = true;
 			}
 			e.Handled = true;
@@ -804,40 +804,40 @@ namespace ClapGUI
 					{
 						_pageTransitionControl.TransitionType = PageTransitionType.Slide;
 
-						int slidenum = 0;
-						int visiblenum = FindVisiblePageNum();
+						int previousPageNum = 0;
+						int visiblePageNum = FindVisiblePageNum();
 						// Slide moves to the previous page and wraps from the first page to the
 						// last. With three pages, 0 goes to 2. If no page is visible (-1), this
 						// also lands on the last page.
-						if (visiblenum - 1 < 0)
+						if (visiblePageNum - 1 < 0)
 						{
-							slidenum = _pages.Count() - 1;
+							previousPageNum = _pages.Count() - 1;
 						}
 						else
 						{
-							slidenum = visiblenum - 1;
+							previousPageNum = visiblePageNum - 1;
 						}
-						ShowPage((ClapDefines.Pages)slidenum);
+						ShowPage((ClapDefines.Pages)previousPageNum);
 						e.Handled = true;
 					}
 					else if (transitionType == PageTransitionType.Push)
 					{
 						_pageTransitionControl.TransitionType = PageTransitionType.Push;
 
-						int pushnum = 0;
-						int visiblenum = FindVisiblePageNum();
+						int nextPageNum = 0;
+						int visiblePageNum = FindVisiblePageNum();
 						// Push moves to the next page and wraps from the last page back to 0. With
 						// three pages, 2 goes to 0. A result of -1 from FindVisiblePageNum becomes
 						// page 0.
-						if (visiblenum + 1 == _pages.Count())
+						if (visiblePageNum + 1 == _pages.Count())
 						{
-							pushnum = 0;
+							nextPageNum = 0;
 						}
 						else
 						{
-							pushnum = visiblenum + 1;
+							nextPageNum = visiblePageNum + 1;
 						}
-						ShowPage((ClapDefines.Pages)pushnum);
+						ShowPage((ClapDefines.Pages)nextPageNum);
 						e.Handled = true;
 					}
 				}
@@ -881,9 +881,8 @@ namespace ClapGUI
 			{
 				// The proposed rectangle is overwritten with the current bounds, so dragging a
 				// border never changes the window size.
-				case 0x0214: // WM_SIZING
-					RECT rect = new RECT();
-					rect = (RECT)Marshal.PtrToStructure(lParam, typeof(RECT));
+				case ClapDefines.WM_SIZING:
+					RECT rect = (RECT)Marshal.PtrToStructure(lParam, typeof(RECT));
 					rect.Left = (int)this.Left;
 					rect.Right = (int)(this.Left + this.Width);
 					rect.Top = (int)this.Top;
@@ -891,7 +890,7 @@ namespace ClapGUI
 					Marshal.StructureToPtr(rect, lParam, true);
 					handled = true;
 					break;
-				case 0x031E: // WM_DWMCOMPOSITIONCHANGED
+				case ClapDefines.WM_DWMCOMPOSITIONCHANGED:
 					// A thickness of -1 extends the glass frame over the whole window again after
 					// composition changes.
 					RenviRel.GlassHelper.ExtendGlassFrame(this, new Thickness(-1));

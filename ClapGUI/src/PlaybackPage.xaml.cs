@@ -20,7 +20,7 @@ namespace ClapGUI
         private System.Windows.Data.CollectionViewSource _myRenderCVS;
         private System.ComponentModel.ICollectionView    _view;
 
-        private System.Windows.Threading.DispatcherTimer _timex;
+        private System.Windows.Threading.DispatcherTimer _pollingTimer;
 
         private bool _bIsCurrentDeviceActive;
         private bool _bInitComplete;
@@ -249,39 +249,39 @@ namespace ClapGUI
         private void SetupVuMeterBindings()
         {
             // setting up Binding for left channel VU meter.
-            var myBinding = new System.Windows.Data.Binding("LeftChannelLevel");
-            myBinding.Source = this;
-            BindingOperations.SetBinding(leftVuMeter, VUMeter.ValueProperty, myBinding);
+            var leftBinding = new System.Windows.Data.Binding("LeftChannelLevel");
+            leftBinding.Source = this;
+            BindingOperations.SetBinding(leftVuMeter, VUMeter.ValueProperty, leftBinding);
 
             // setting up Binding for right channel VU meter.
-            var myBinding2 = new System.Windows.Data.Binding("RightChannelLevel");
-            myBinding2.Source = this;
-            BindingOperations.SetBinding(rightVuMeter, VUMeter.ValueProperty, myBinding2);
+            var rightBinding = new System.Windows.Data.Binding("RightChannelLevel");
+            rightBinding.Source = this;
+            BindingOperations.SetBinding(rightVuMeter, VUMeter.ValueProperty, rightBinding);
         }
 
         private void StartPollingTimer()
         {
-            // Stopping first ensures only one timer is ever attached to timex_Tick.
+            // Stopping first ensures only one timer is ever attached to pollingTimer_Tick.
             if (_bIsCurrentDeviceActive)
             {
                 StopPollingTimer();
-                _timex = new DispatcherTimer();
+                _pollingTimer = new DispatcherTimer();
                 // A 1 ms interval means ticks run on the UI thread as often as the dispatcher
                 // allows.
-                _timex.Interval = new TimeSpan(0, 0, 0, 0, 1);
-                _timex.Tick += new EventHandler(timex_Tick);
-                _timex.Start();
+                _pollingTimer.Interval = TimeSpan.FromMilliseconds(ClapDefines.cPollingIntervalMs);
+                _pollingTimer.Tick += new EventHandler(pollingTimer_Tick);
+                _pollingTimer.Start();
             }
         }
 
         private void StopPollingTimer()
         {
-            if(_timex != null)
+            if(_pollingTimer != null)
             {
-                _timex.Stop();
-                // A null _timex is what SelectionChanged uses to decide between resuming and
-                // creating a timer.
-                _timex = null;
+                _pollingTimer.Stop();
+                // A null _pollingTimer is what SelectionChanged uses to decide between resuming
+                // and creating a timer.
+                _pollingTimer = null;
             }            
         }
       
@@ -311,10 +311,10 @@ namespace ClapGUI
 
         #region Events
 
-        private void timex_Tick(object sender, EventArgs e)
+        private void pollingTimer_Tick(object sender, EventArgs e)
         {
             // SelectionChanged pauses polling through IsEnabled, so disabled ticks are skipped.
-            if(_timex != null && _timex.IsEnabled)
+            if(_pollingTimer != null && _pollingTimer.IsEnabled)
             {
                 var current_ep = (AudioEndpoint)_view.CurrentItem;
                 if(current_ep == null)
@@ -403,25 +403,25 @@ namespace ClapGUI
 
                     var box = (sender as ListBox);
 
-                    var selitem = (AudioEndpoint)e.RemovedItems[0];
-                    var selitem2 = box.SelectedItem as AudioEndpoint;
-                    if (selitem != null && selitem2 != null)
+                    var removedItem = (AudioEndpoint)e.RemovedItems[0];
+                    var selectedItem = box.SelectedItem as AudioEndpoint;
+                    if (removedItem != null && selectedItem != null)
                     {
-                        _bIsCurrentDeviceActive = selitem2.ActiveState;
+                        _bIsCurrentDeviceActive = selectedItem.ActiveState;
 
                         if (!_bIsCurrentDeviceActive)
                         {
-                            if (_timex != null)
+                            if (_pollingTimer != null)
                             {
                                 // Pausing keeps the timer instance so that it can be resumed.
-                                _timex.IsEnabled = false;
+                                _pollingTimer.IsEnabled = false;
                             }
                         }
                         else if (_bIsCurrentDeviceActive)
                         {
-                            if (_timex != null)
+                            if (_pollingTimer != null)
                             {
-                                _timex.IsEnabled = true;
+                                _pollingTimer.IsEnabled = true;
                             }
                             else
                             {
@@ -447,7 +447,7 @@ namespace ClapGUI
             }
             // Sets the default for the multimedia role only. The resulting default-change
             // notification then reselects the matching entry.
-            _mainWindow.m_lodgepp.SetDefaultDevice(current_ep.MMDevice, ERole.eMultimedia);
+            _mainWindow.m_micBoostController.SetDefaultDevice(current_ep.MMDevice, ERole.eMultimedia);
         }
 
         private void OnTodButton_Click(object sender, RoutedEventArgs e)

@@ -24,9 +24,9 @@ namespace ClapGUI
 		private CollectionViewSource _myCaptureCVS;
         private ICollectionView _view;
 		private MMDeviceEnumerator _mmDeviceEnumerator = new MMDeviceEnumerator();
-        private DispatcherTimer _timex = null;
+        private DispatcherTimer _pollingTimer = null;
         private bool _disposed = false;
-		private DraneVia.SoundRecorder m_lsppStreamOnlyRecorder;
+		private DraneVia.SoundRecorder m_streamOnlyRecorder;
 		private bool _bIsCurrentDeviceActive = false;
 		private bool _bInitComplete = false;
 		private MainWindow _mainWindow;
@@ -132,7 +132,7 @@ namespace ClapGUI
                     StopAudioSession();
 					// Removes this page's handler from the main window's event so the main window
 					// no longer calls into a disposed page.
-					_mainWindow.m_lodgepp.OnAudioEndpointPropertyChanged -= LsppAudioEndpointPropertyChangedHandler;
+					_mainWindow.m_micBoostController.OnAudioEndpointPropertyChanged -= MicBoostAudioEndpointPropertyChangedHandler;
 				}
             }
 
@@ -267,7 +267,7 @@ namespace ClapGUI
 			// The slider snaps to ticks, so with a range of 0 to 30 and an increment of 10 only 0,
 			// 10, 20 and 30 reach the device.
 			float boost = (float)e.NewValue;
-			int hr = _mainWindow.m_lodgepp.SetMicBoostLevel(audioEndpoint.MMDevice, boost);
+			int hr = _mainWindow.m_micBoostController.SetMicBoostLevel(audioEndpoint.MMDevice, boost);
 			// The stored level changes only when the device accepted the new value.
 			if (hr == 0)
 			{
@@ -276,11 +276,11 @@ namespace ClapGUI
 			}
         }
 
-        void timex_Tick(object sender, EventArgs e)
+        void pollingTimer_Tick(object sender, EventArgs e)
         {
             // A tick already queued when the timer was stopped still arrives, so the enabled check
             // drops it.
-            if (_timex != null && _timex.IsEnabled)
+            if (_pollingTimer != null && _pollingTimer.IsEnabled)
             {
                 // Poll Current Audio Endpoint, get the peak meter values, and do something with it
 				AudioEndpoint audioEndpoint = (AudioEndpoint)_view.CurrentItem;
@@ -364,7 +364,7 @@ namespace ClapGUI
 			float fMaxBoost = 0.0f;
 			float fIncBoost = 0.0f;
 			float currentBoostLevel = 0.0f;
-			int hr = _mainWindow.m_lodgepp.GetMicBoostLevelRange(audioEndpoint.MMDevice, &fMinBoost, &fMaxBoost, &fIncBoost);
+			int hr = _mainWindow.m_micBoostController.GetMicBoostLevelRange(audioEndpoint.MMDevice, &fMinBoost, &fMaxBoost, &fIncBoost);
 			Thickness leftThickness = LeftVUMeterGrid.Margin;
 			Thickness rightThickness = RightVUMeterGrid.Margin;
 
@@ -426,7 +426,7 @@ namespace ClapGUI
 				}
 			}
 
-			hr = _mainWindow.m_lodgepp.GetCurrentMicBoostLevel(audioEndpoint.MMDevice, &currentBoostLevel);
+			hr = _mainWindow.m_micBoostController.GetCurrentMicBoostLevel(audioEndpoint.MMDevice, &currentBoostLevel);
 			if (hr == 0)
 			{
 				audioEndpoint.BoostLevelDb = currentBoostLevel;
@@ -436,12 +436,12 @@ namespace ClapGUI
 			}
 
 			// Register this device for changes in boost level for this device.
-			if (!_mainWindow.m_lodgepp.IsDeviceRegistered(audioEndpoint.MMDevice))
+			if (!_mainWindow.m_micBoostController.IsDeviceRegistered(audioEndpoint.MMDevice))
 			{
 				// One handler serves every registered device, so it is attached only once.
-				_mainWindow.m_lodgepp.OnAudioEndpointPropertyChanged -= LsppAudioEndpointPropertyChangedHandler;
-				_mainWindow.m_lodgepp.OnAudioEndpointPropertyChanged += LsppAudioEndpointPropertyChangedHandler;
-				hr = _mainWindow.m_lodgepp.RegisterMicBoostLevelNotifications(audioEndpoint.MMDevice);
+				_mainWindow.m_micBoostController.OnAudioEndpointPropertyChanged -= MicBoostAudioEndpointPropertyChangedHandler;
+				_mainWindow.m_micBoostController.OnAudioEndpointPropertyChanged += MicBoostAudioEndpointPropertyChangedHandler;
+				hr = _mainWindow.m_micBoostController.RegisterMicBoostLevelNotifications(audioEndpoint.MMDevice);
 			}
 
 		}	// InitializeBoostLevels()
@@ -466,15 +466,15 @@ namespace ClapGUI
 
 		private void StartPollingTimer()
 		{
-			// No timer is created for an inactive device, so _timex stays null and
+			// No timer is created for an inactive device, so _pollingTimer stays null and
 			// StopPollingTimer does nothing.
 			if(_bIsCurrentDeviceActive)
 			{
-				_timex = new DispatcherTimer();
+				_pollingTimer = new DispatcherTimer();
 				// A 1 ms interval asks for ticks as often as the dispatcher will run them.
-				_timex.Interval = new TimeSpan(0, 0, 0, 0, 1);
-				_timex.Tick += new EventHandler(timex_Tick);
-				_timex.Start();
+				_pollingTimer.Interval = TimeSpan.FromMilliseconds(ClapDefines.cPollingIntervalMs);
+				_pollingTimer.Tick += new EventHandler(pollingTimer_Tick);
+				_pollingTimer.Start();
 			}
 		}	// StartPollingTimer()
 
@@ -482,10 +482,10 @@ namespace ClapGUI
 		
 		private void StopPollingTimer()
 		{
-			if (_timex != null)
+			if (_pollingTimer != null)
 			{
-				_timex.Stop();
-				_timex = null;
+				_pollingTimer.Stop();
+				_pollingTimer = null;
 			}
 		}	// StopPollingTimer()
 
@@ -540,7 +540,7 @@ namespace ClapGUI
 
 		// We get this even if the device is not yet selected.
 
-		private void LsppAudioEndpointPropertyChangedHandler(uint dwSenderProcessId, ValueType guidEventContext)
+		private void MicBoostAudioEndpointPropertyChangedHandler(uint dwSenderProcessId, ValueType guidEventContext)
 		{
 			// Volume events are ignored; any other property change reloads the boost range and
 			// level on the UI thread.
@@ -552,7 +552,7 @@ namespace ClapGUI
 				}
 				));
 			}
-		}	// LsppAudioEndpointPropertyChangedHandler()
+		}	// MicBoostAudioEndpointPropertyChangedHandler()
 
 
 
@@ -588,24 +588,24 @@ namespace ClapGUI
 		protected void StartAudioSession()
 		{
 			// An existing recorder is reused, so a repeated start does not create a second one.
-			if (m_lsppStreamOnlyRecorder == null)
+			if (m_streamOnlyRecorder == null)
 			{
-				m_lsppStreamOnlyRecorder = new DraneVia.SoundRecorder();
+				m_streamOnlyRecorder = new DraneVia.SoundRecorder();
 			}
-			m_lsppStreamOnlyRecorder.StartRecording(false, true);
+			m_streamOnlyRecorder.StartRecording(false, true);
 		}	// StartAudioSession()
 
 
 
 		private void StopAudioSession()
 		{
-			if (m_lsppStreamOnlyRecorder != null)
+			if (m_streamOnlyRecorder != null)
 			{
 				// Stopped before it is disposed; clearing the field makes the next
 				// StartAudioSession build a new recorder.
-				m_lsppStreamOnlyRecorder.StopRecording();
-				m_lsppStreamOnlyRecorder.Dispose();
-				m_lsppStreamOnlyRecorder = null;
+				m_streamOnlyRecorder.StopRecording();
+				m_streamOnlyRecorder.Dispose();
+				m_streamOnlyRecorder = null;
 			}
 		}	// StopAudioSession()
 
@@ -634,7 +634,7 @@ namespace ClapGUI
 			// Kill the audio session for the current device before switching to a new one.
 			StopAudioSession();
 
-            _mainWindow.m_lodgepp.SetDefaultDevice(audioEndpoint.MMDevice, ERole.eMultimedia);
+            _mainWindow.m_micBoostController.SetDefaultDevice(audioEndpoint.MMDevice, ERole.eMultimedia);
 
 			// Restart the new default device
 			StartAudioSession();

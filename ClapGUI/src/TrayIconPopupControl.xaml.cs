@@ -69,7 +69,7 @@ namespace ClapGUI
                 // device is now the default.
                 _defaultRenderEndpoint = endpoints.GetDefaultDevice(CoreAudioApi.EDataFlow.eRender);
 
-                BindLucyToMasterVolume();
+                BindVolumeSliderToMasterVolume();
                 BindEndpointNameToDefaultDeviceName();
                 BindMuteToggleToCurrentDevice();
             }
@@ -105,7 +105,7 @@ namespace ClapGUI
         /// <summary>
         /// Bind the volume control to endpoint's volume level property.
         /// </summary>
-        private void BindLucyToMasterVolume()
+        private void BindVolumeSliderToMasterVolume()
         {
             Binding binding = new Binding("VolumeLevel");
             binding.Source = _defaultRenderEndpoint;
