@@ -15,7 +15,7 @@ namespace RenviRel
 
         #region Private Members
 
-        private DraneVia.SoundRecorder m_lsppRecorder;
+        private DraneVia.SoundRecorder m_recorder;
 
         #endregion
 
@@ -30,7 +30,7 @@ namespace RenviRel
 
         public SoundRecorder()
         {
-            m_lsppRecorder = new DraneVia.SoundRecorder();
+            m_recorder = new DraneVia.SoundRecorder();
 
 
             this.Loaded += new RoutedEventHandler(SoundRecorder_Loaded);
@@ -62,12 +62,12 @@ namespace RenviRel
 
         private void playButton_Click(object sender, RoutedEventArgs e)
         {
-            m_lsppRecorder.StartRecording(false, false);
+            m_recorder.StartRecording(false, false);
         }
 
         private void stopButton_Click(object sender, RoutedEventArgs e)
         {
-            m_lsppRecorder.StopRecording();
+            m_recorder.StopRecording();
         }
     }
 }
