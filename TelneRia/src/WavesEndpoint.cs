@@ -397,39 +397,39 @@ namespace TelneRia
                     // Output and sound mode -1 address the current preset. The int value is sent
                     // to the engine as a double under its own parameter id, which differs from the
                     // command number.
-                    WavesPreset_SetParameterTorritix(false, 6, (Double)iValue, -1, -1);
+                    WavesPreset_SetParameterTorritix(false, 6, iValue, -1, -1);
                     break;
 
                 case 105:
-                    WavesPreset_SetParameterTorritix(false, 9, (Double)iValue, -1, -1);
+                    WavesPreset_SetParameterTorritix(false, 9, iValue, -1, -1);
                     break;
 
                 // Both commands write the same engine parameter, 13.
                 case 107:
                 case 116:
-                    WavesPreset_SetParameterTorritix(false, 13, (Double)iValue, -1, -1);
+                    WavesPreset_SetParameterTorritix(false, 13, iValue, -1, -1);
                     break;
 
                 case 110:
-                    WavesPreset_SetParameterTorritix(false, 150, (Double)iValue, -1, -1);
+                    WavesPreset_SetParameterTorritix(false, 150, iValue, -1, -1);
                     break;
 
                 case 104:
-                    WavesPreset_SetParameterTorritix(false, 4, (Double)iValue, -1, -1);
+                    WavesPreset_SetParameterTorritix(false, 4, iValue, -1, -1);
                     break;
 
                 case 117:
-                    WavesPreset_SetParameterTorritix(false, 286, (Double)iValue, -1, -1);
+                    WavesPreset_SetParameterTorritix(false, 286, iValue, -1, -1);
                     break;
 
                 case 118:
-                    WavesPreset_SetParameterTorritix(false, 151, (Double)iValue, -1, -1);
+                    WavesPreset_SetParameterTorritix(false, 151, iValue, -1, -1);
                     break;
 
                 case 115:
                     // This writes a plain parameter, not a preset parameter, on the DVR side-chain
                     // EQ handle. It goes through _gen, so it is a no-op when that handle is zero.
-                    SetWavesParameter_gen((int)WavesLSEndpointType.WAVESEP_DVEQ, 39, (Double)iValue);
+                    SetWavesParameter_gen((int)WavesLSEndpointType.WAVESEP_DVEQ, 39, iValue);
                     break;
 
 
@@ -441,31 +441,31 @@ namespace TelneRia
                     // For the mic commands, the command number is passed unchanged as the engine
                     // parameter id.
                     WavesPreset_SetParameter_gen((int)WavesLSEndpointType.WAVESEP_DVRMVP, 1034,
-                        (Double)iValue, -1, -1);
+                        iValue, -1, -1);
 
                     break;
 
                 case 1005:
                     WavesPreset_SetParameter_gen((int)WavesLSEndpointType.WAVESEP_DVRMVP, 1005,
-                        (Double)iValue, -1, -1);
+                        iValue, -1, -1);
 
                     break;
 
                 case 1021:
                     WavesPreset_SetParameter_gen((int)WavesLSEndpointType.WAVESEP_DVRMVP, 1021,
-                        (Double)iValue, -1, -1);
+                        iValue, -1, -1);
 
                     break;
 
                 case 1003:
                     WavesPreset_SetParameter_gen((int)WavesLSEndpointType.WAVESEP_DVRMVP, 1003,
-                        (Double)iValue, -1, -1);
+                        iValue, -1, -1);
 
                     break;
 
                 case 1006:
                     WavesPreset_SetParameter_gen((int)WavesLSEndpointType.WAVESEP_DVRMVP, 1006,
-                        (Double)iValue, -1, -1);
+                        iValue, -1, -1);
 
                     break;
 
@@ -482,14 +482,14 @@ namespace TelneRia
 
 
                 case 109:
-                    WavesPreset_SetParameterTorritix(false, 20, (Double)iValue, -1, -1);
+                    WavesPreset_SetParameterTorritix(false, 20, iValue, -1, -1);
                     // After the parameter is set, the sub bits are rewritten for the current
                     // output mode only (-1), so the preset type follows the new flags.
                     UpdateSubPresets(false, bMaxxAudioEnable, bMaxxVolumeEnable, bWavesLevelerEnable, wavesLevelerMode);
                     break;
 
                 case 111:
-                    WavesPreset_SetParameterTorritix(false, 153, (Double)iValue, -1, -1);
+                    WavesPreset_SetParameterTorritix(false, 153, iValue, -1, -1);
                     UpdateSubPresets(false, bMaxxAudioEnable, bMaxxVolumeEnable, bWavesLevelerEnable, wavesLevelerMode);
                     break;
 
@@ -521,7 +521,7 @@ namespace TelneRia
                 case 1063:
 
                     WavesPreset_SetParameter_gen((int)WavesLSEndpointType.WAVESEP_DVRMVP, 1063,
-                                (Double)iValue, -1, -1);
+                                iValue, -1, -1);
 
                     // The MVP sub bits are refreshed for the current output mode after the
                     // parameter write.
