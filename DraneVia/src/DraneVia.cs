@@ -1,5 +1,4 @@
 #define DEBUG
-#pragma warning disable 109
 
 using System;
 using System.Runtime.InteropServices;
@@ -32,7 +31,6 @@ namespace DraneVia
     using System;
     using System.Diagnostics;
     using System.IO;
-    using System.Runtime.ExceptionServices;
     using System.Runtime.InteropServices;
     using System.Collections;
     using System.Collections.Generic;
@@ -74,7 +72,6 @@ namespace DraneVia
             Dispose(false);
         }
 
-        [return: MarshalAs(UnmanagedType.U1)]
         public bool IsRecording()
         {
             _recordingMutex.WaitOne();
@@ -87,7 +84,7 @@ namespace DraneVia
         /// bResume is not used. _streamOnly is set before the thread starts, so StartEngine sees
         /// it.
         /// </summary>
-        public void StartRecording([MarshalAs(UnmanagedType.U1)] bool bResume, [MarshalAs(UnmanagedType.U1)] bool bStreamOnly)
+        public void StartRecording(bool bResume, bool bStreamOnly)
         {
             // The state is checked and set under one lock acquisition, so of two callers only
             // the first sees "not recording" and starts a thread.
@@ -124,7 +121,7 @@ namespace DraneVia
             new Thread(new ParameterizedThreadStart(StartEngine));
         }
 
-        protected void EnableRecording([MarshalAs(UnmanagedType.U1)] bool bEnable)
+        protected void EnableRecording(bool bEnable)
         {
             _recordingMutex.WaitOne();
             _allowRecording = bEnable;
@@ -259,7 +256,7 @@ namespace DraneVia
             return allowed;
         }
 
-        protected void SetRecordingState([MarshalAs(UnmanagedType.U1)] bool bRecording)
+        protected void SetRecordingState(bool bRecording)
         {
             _recordingMutex.WaitOne();
             _isRecording = bRecording;
@@ -272,8 +269,7 @@ namespace DraneVia
             GC.SuppressFinalize(this);
         }
 
-        [HandleProcessCorruptedStateExceptions]
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        protected virtual void Dispose(bool disposing)
         {
             if (disposing)
             {

@@ -1,6 +1,3 @@
-#define DEBUG
-#pragma warning disable 109
-
 using System;
 using System.Runtime.InteropServices;
 

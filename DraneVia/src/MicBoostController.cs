@@ -1,5 +1,4 @@
 #define DEBUG
-#pragma warning disable 109
 
 namespace DraneVia
 {
@@ -7,7 +6,6 @@ namespace DraneVia
     using System.Collections;
     using System.Collections.Generic;
     using System.Diagnostics;
-    using System.Runtime.ExceptionServices;
     using System.Runtime.InteropServices;
     using CoreAudioApi;
 
@@ -30,7 +28,6 @@ namespace DraneVia
         /// Devices match by endpoint ID string, not by object reference, so separate MMDevice
         /// wrappers for the same endpoint still match.
         /// </summary>
-        [return: MarshalAs(UnmanagedType.U1)]
         public bool IsMatch(MMDevice theDevice)
         {
             return theDevice.ID.Equals(_dev.ID);
@@ -66,7 +63,6 @@ namespace DraneVia
             return GetCurrentMicBoostLevel(theDevice.ID, pBoostLevel);
         }
 
-        [return: MarshalAs(UnmanagedType.U1)]
         public bool GetSampleRate()
         {
             return true;
@@ -76,7 +72,6 @@ namespace DraneVia
         /// Matches on ID rather than reference, because callers may hold a different MMDevice
         /// instance for the same endpoint.
         /// </summary>
-        [return: MarshalAs(UnmanagedType.U1)]
         public bool IsDeviceRegistered(MMDevice theDevice)
         {
             foreach (MMDevice device in m_registeredMicBoostDevices)
@@ -93,7 +88,6 @@ namespace DraneVia
         /// Only these four rates are accepted. PopulateWfe checks the same list, so change both
         /// together.
         /// </summary>
-        [return: MarshalAs(UnmanagedType.U1)]
         public bool IsValidSampleRate(uint samplesPerSecond)
         {
             switch (samplesPerSecond)
@@ -126,7 +120,6 @@ namespace DraneVia
         /// extensible tail. The tag, channels and cbSize are written before any validation, so on a
         /// false return the struct is already partly filled.
         /// </summary>
-        [return: MarshalAs(UnmanagedType.U1)]
         protected internal static unsafe bool PopulateWfe(tWAVEFORMATEX* pWfe, ushort numBitsPerSample, uint samplesPerSecond, ushort numChannels)
         {
             byte* pBytes = (byte*)pWfe;
@@ -214,8 +207,7 @@ namespace DraneVia
         /// disposing=true runs the managed path, which also calls ReleaseNative. The finalizer path
         /// releases only native state, because other managed objects may already be finalized.
         /// </summary>
-        [HandleProcessCorruptedStateExceptions]
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        protected virtual void Dispose(bool disposing)
         {
             if (disposing)
             {
