@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics;
-using System.Runtime.InteropServices;
 using Microsoft.Win32;
 
 namespace TelneRia
@@ -51,9 +50,7 @@ namespace TelneRia
 
         public bool ShowError
         {
-            [return: MarshalAs(UnmanagedType.U1)]
             get { return bRealShowError; }
-            [param: MarshalAs(UnmanagedType.U1)]
             set { bRealShowError = value; }
         }
 
@@ -100,7 +97,6 @@ namespace TelneRia
         /// <summary>
         /// Returns true only if a value named sAppName exists. Its content is not checked.
         /// </summary>
-        [return: MarshalAs(UnmanagedType.U1)]
         public bool IsRunKeyForAutoStartupSet(string sAppName)
         {
             bool isSet = false;
@@ -410,7 +406,6 @@ namespace TelneRia
         /// CreateSubKey runs before the try, so failing to open or create the key throws to the
         /// caller instead of returning false. The value kind is inferred from Value's runtime type.
         /// </summary>
-        [return: MarshalAs(UnmanagedType.U1)]
         public bool Write(string KeyName, object Value)
         {
             bool written = false;
@@ -434,7 +429,6 @@ namespace TelneRia
             return written;
         }
 
-        [return: MarshalAs(UnmanagedType.U1)]
         public bool WriteBinary(string KeyName, object Value)
         {
             bool written = false;
@@ -458,7 +452,6 @@ namespace TelneRia
             return written;
         }
 
-        [return: MarshalAs(UnmanagedType.U1)]
         public bool WriteDWORD(string KeyName, object Value)
         {
             bool written = false;
@@ -487,7 +480,6 @@ namespace TelneRia
         /// REG_DWORD, so Value must convert to a 32-bit integer or SetValue throws and false is
         /// returned.
         /// </summary>
-        [return: MarshalAs(UnmanagedType.U1)]
         public bool WriteDWORDValue(string KeyLoc, string KeyName, object Value)
         {
             bool written = false;
@@ -515,7 +507,6 @@ namespace TelneRia
         /// The value name is sAppName and the data is sAppPath. An existing entry with the same
         /// name is overwritten.
         /// </summary>
-        [return: MarshalAs(UnmanagedType.U1)]
         public bool WriteRunKeyForAutoStartup(string sAppName, string sAppPath)
         {
             bool written = false;
@@ -542,7 +533,6 @@ namespace TelneRia
         /// <summary>
         /// throwOnMissingValue is false, so this returns true even when no entry existed.
         /// </summary>
-        [return: MarshalAs(UnmanagedType.U1)]
         public bool DeleteRunKeyForAutoStartup(string sAppName)
         {
             bool deleted = false;
