@@ -894,8 +894,7 @@ namespace RenviRel
 			// upward. Example: Maximum 10, Minimum 0, no padding and ActualHeight 200 give -0.05,
 			// so y 0 maps to 10 and y 200 maps to 0. An ActualHeight equal to the padding divides
 			// by zero and gives an infinite slope.
-			double sTc_slope = (_slider.Maximum - _slider.Minimum) / (_canvasPaddingPixels - (ActualHeight));
-			return sTc_slope;
+			return (_slider.Maximum - _slider.Minimum) / (_canvasPaddingPixels - ActualHeight);
 		}
 
 		protected double CalculateCanvasToThumbSlope()
@@ -903,8 +902,7 @@ namespace RenviRel
 			// Same mapping over the distance the thumb can travel, which is the height less one
 			// thumb. With a 20 pixel thumb the example becomes 10 / -180, about -0.0556. A Maximum
 			// equal to Minimum makes this zero, and the thumb bounds then divide by zero.
-			double cTt_slope = (_slider.Maximum - _slider.Minimum) / (_canvasPaddingPixels - (ActualHeight - _thumbHeight));
-			return cTt_slope;
+			return (_slider.Maximum - _slider.Minimum) / (_canvasPaddingPixels - (ActualHeight - _thumbHeight));
 		}
 
 		// Given the slider value, return the canvas coordinate of the same thing

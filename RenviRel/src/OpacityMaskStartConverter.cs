@@ -23,9 +23,7 @@ namespace RenviRel
             double range = rightEnd - leftStart;
             double rightRange = rightEnd - x;
 
-            double tempAnswer = rightRange / range;
-
-            double ans = tempAnswer;
+            double ans = rightRange / range;
             // When x is at the right end, the offset is raised from 0 to 0.001. It then stays
             // above the stop converter's result, which is floored at 0.
             if (ans == 0)

@@ -25,10 +25,9 @@ namespace RenviRel
             double rightEnd = (double)values[2];
             double range = rightEnd - leftStart;
             double rightRange = rightEnd - x;
-            double tempAnswer = rightRange / range;
             // The result sits 0.001 below the start converter's value for the same inputs. The two
             // nearly equal offsets make a sharp edge in the gradient.
-            double ans = tempAnswer - stopOffset;
+            double ans = rightRange / range - stopOffset;
 
             if (ans < 0)
                 return 0.0;
