@@ -815,8 +815,7 @@ namespace RenviRel
 			Green = Convert.ToUInt16(s.Substring(4, 2), 16);
 			Blue =  Convert.ToUInt16(s.Substring(6, 2), 16);
 
-			Color c = Color.FromArgb((byte)Alpha, (byte)Red, (byte)Green, (byte)Blue);
-			return c;
+			return Color.FromArgb((byte)Alpha, (byte)Red, (byte)Green, (byte)Blue);
 		}
 
 		private void LightUpSlider_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
@@ -884,8 +883,7 @@ namespace RenviRel
 			double thumbTop = CalculateSliderVal(new Point(thumbTopScaled, thumbTopScaled));
 
 			// If the current slider value in terms of Y lies between "bot" and "top" then they clicked on it!
-			bool bInside = ((sliderVal >= thumbTop) && (sliderVal <= thumbBottom));
-			return bInside;
+			return ((sliderVal >= thumbTop) && (sliderVal <= thumbBottom));
 		}
 
 		protected double CalculateSliderToCanvasSlope()
@@ -908,8 +906,7 @@ namespace RenviRel
 		// Given the slider value, return the canvas coordinate of the same thing
 		protected double CalculateCanvasCoord(double sliderVal)
 		{
-			double canvCoord = ((sliderVal - _slider.Maximum) / _sliderToCanvasSlope);
-			return canvCoord;
+			return ((sliderVal - _slider.Maximum) / _sliderToCanvasSlope);
 		}
 
 		// Given the equation Y = sTc*X + b
@@ -920,8 +917,7 @@ namespace RenviRel
 		{
 			// Value = slope * (y - padding / 2) + Maximum. Only Y is read. Example: with slope
 			// -0.05 and no padding, y 100 gives 5.
-			double sliderVal = (_sliderToCanvasSlope * (canvasCoord.Y - (_canvasPaddingPixels/2.0))) + _slider.Maximum;
-			return sliderVal;
+			return (_sliderToCanvasSlope * (canvasCoord.Y - (_canvasPaddingPixels/2.0))) + _slider.Maximum;
 		}
 
 		// Given the current position, calculate the thumb's bottom and top using our "CalculateCanvasToThumbSlope" function
