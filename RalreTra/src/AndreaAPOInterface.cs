@@ -283,10 +283,9 @@ namespace RalreTra
 
             // This is important for edge case situations and when reentering is possible  
             //  gch will be used to avoid premature gc interference when used with unmanaged code.
-            object obj = this;
             // A weak handle does not root this object, so the finalizer can run and unregister
             // the callback once the object is dropped. The handle is released only there.
-            m_gch = GCHandle.Alloc(obj, GCHandleType.Weak);
+            m_gch = GCHandle.Alloc(this, GCHandleType.Weak);
 
             // Create delegate before calling in.  If it is created in the call parameter,  
             //  the runtime loses track of it after the call returns and we crash  
