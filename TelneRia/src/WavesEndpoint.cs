@@ -538,13 +538,13 @@ namespace TelneRia
         private unsafe int CalcOutputModeNumber()
         {
             // Stays 0 if the query fails.
-            int g_iTotalNumberOutputMode = 0;
+            int iTotalNumberOutputMode = 0;
 
             // Output modes are counted on the WAVESFXdb handle (bIsDb true), while the MA
             // sound-mode count comes from WAVESFXdvr. Passing null skips the sound-mode count.
-            WavesPreset_GetCountTorritix(true, &g_iTotalNumberOutputMode, null);
+            WavesPreset_GetCountTorritix(true, &iTotalNumberOutputMode, null);
 
-            return g_iTotalNumberOutputMode;
+            return iTotalNumberOutputMode;
         }
 
 
