@@ -27,7 +27,7 @@ namespace ClapGUI
         /// restart the close timer.
         /// </summary>
         private bool isClosing = false;
-        private JackRetask _jackOfSpades;
+        private JackRetask _jackRetask;
 
         public DeviceDetectPopupControl()
         {
@@ -46,7 +46,7 @@ namespace ClapGUI
             AudioEndpoints endpoints = (AudioEndpoints)FindResource("allEndpoints");
             if (endpoints != null)
             {
-                _jackOfSpades = endpoints.JackRetask;
+                _jackRetask = endpoints.JackRetask;
 
                 SetBindings();
             }
@@ -66,7 +66,7 @@ namespace ClapGUI
         private void BindHPRadioButtonIsCheckedToDeviceIsHP()
         {
             Binding binding = new Binding("DeviceIsHP");
-            binding.Source = _jackOfSpades;
+            binding.Source = _jackRetask;
 
             PopupHeadphoneContentRadioButton.SetBinding(ContentRadioButton.IsCheckedProperty, binding);
         }
@@ -74,7 +74,7 @@ namespace ClapGUI
         private void BindLineInRadioButtonIsCheckedToDeviceIsLineIn()
         {
             Binding binding = new Binding("DeviceIsLineIn");
-            binding.Source = _jackOfSpades;
+            binding.Source = _jackRetask;
 
             PopupLineInContentRadioButton.SetBinding(ContentRadioButton.IsCheckedProperty, binding);
         }
@@ -82,7 +82,7 @@ namespace ClapGUI
         private void BindAllowPopupButtonIsCheckedToAllowPopupVisible()
         {
             Binding binding = new Binding("AllowPopupVisible");
-            binding.Source = _jackOfSpades;
+            binding.Source = _jackRetask;
 
             AllowPopupVisibleButton.SetBinding(ContentToggleButton.IsCheckedProperty, binding);
         }
@@ -129,7 +129,7 @@ namespace ClapGUI
             popup.IsOpen = false;
 
             // The balloon is gone, so JackRetask waits for the next plug.
-            _jackOfSpades.PopupIsOpen = false;
+            _jackRetask.PopupIsOpen = false;
         }
 
         private void MouseLeftButtonUp_NeverShow(object sender, System.Windows.Input.MouseButtonEventArgs e)
