@@ -125,9 +125,9 @@ namespace RalreTra
         /// the capture prefix. Exists becomes false only when the device is not capture; other
         /// failures leave it as it was.
         /// </summary>
-        private bool DetermineAECExistance(MMDevice mmDevIce)
+        private bool DetermineAECExistance(MMDevice mmDevice)
         {
-            if (mmDevIce.DataFlow != EDataFlow.eCapture)
+            if (mmDevice.DataFlow != EDataFlow.eCapture)
             {
                 // Should never be passed an MMDevice which is not eCapture.  Need to have gone over this code once to think of a better
                 // way of handling the error.
@@ -139,12 +139,12 @@ namespace RalreTra
             // MMDevice.Id returns "{0.0.1.00000000}.aaa-bbb-ccc-ddd", and we use GUIDs that are missing the "{0.0.1.00000000}" prefix.
             // the MMDevice.ID is hacked here to remove the prefix so that it can be compared against GUIDs in the registry.        
             string MMID_Prefix = "{0.0.1.00000000}.";
-            bool hasPrefix = mmDevIce.ID.StartsWith(MMID_Prefix);
+            bool hasPrefix = mmDevice.ID.StartsWith(MMID_Prefix);
             if (hasPrefix == true)
             {
                 string tempReadValue;
                 // Example: "{0.0.1.00000000}.aaa-bbb-ccc-ddd" becomes "aaa-bbb-ccc-ddd".
-                string GUID = mmDevIce.ID.Replace(MMID_Prefix, null);
+                string GUID = mmDevice.ID.Replace(MMID_Prefix, null);
                 string renderPath = "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\MMDevices\\Audio\\Capture\\" + GUID + "\\FxProperties";
                 int chainId = 0;
                 status = CRegistryIO.ReadDWORD(Registry.LocalMachine, renderPath, BindingDefines.csPropertyKey_ChainFX_LFX_ChainID, out chainId);

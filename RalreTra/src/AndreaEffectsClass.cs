@@ -430,7 +430,7 @@ namespace RalreTra
         /// Loads availability and current state of the capture effects. A render device or a failed
         /// check leaves every Available and Enabled flag false.
         /// </summary>
-        private void InitializeProperties(MMDevice mmDevIce)
+        private void InitializeProperties(MMDevice mmDevice)
         {
             int nPinMask = 0;
 
@@ -441,7 +441,7 @@ namespace RalreTra
 
             // Without a matching enhancement stage the method returns with Initialized false and
             // no interface object, so every Enabled setter stays a no-op.
-            if(DetermineAndreaExistance(mmDevIce, out nPinMask))
+            if(DetermineAndreaExistance(mmDevice, out nPinMask))
             {
                 TheAndreaAPOInterface = new AndreaAPOInterface();
 
@@ -543,7 +543,7 @@ namespace RalreTra
         /// Returns true on the first match found and sets GFXExists or LFXExists, which also sets
         /// Exists. iAndreaFeatures is written only on a capture match and stays 0 otherwise.
         /// </summary>
-        private bool DetermineAndreaExistance(MMDevice mmDevIce, out int iAndreaFeatures)
+        private bool DetermineAndreaExistance(MMDevice mmDevice, out int iAndreaFeatures)
         {
             bool bRetVal = false;
             string strDeviceIDRender = "{0.0.0.00000000}.";
@@ -555,11 +555,11 @@ namespace RalreTra
             bool bStatus = false;
             iAndreaFeatures = 0;
 
-            if(mmDevIce.ID.StartsWith(strDeviceIDRender) == true)
+            if(mmDevice.ID.StartsWith(strDeviceIDRender) == true)
             {
                 // Replace with null removes every occurrence of the prefix. The remainder names
                 // the device's registry subkey.
-                strSub = mmDevIce.ID.Replace(strDeviceIDRender, null);
+                strSub = mmDevice.ID.Replace(strDeviceIDRender, null);
                 strKey = @"SOFTWARE\Microsoft\Windows\CurrentVersion\MMDevices\Audio\Render\" + strSub + @"\FxProperties";
                 // First the effect chain referenced by the device is checked, then the single
                 // post-mix CLSID property as a fallback.
@@ -592,9 +592,9 @@ namespace RalreTra
             }
 
             // An ID with neither prefix, or with no matching CLSID, returns false.
-            if(mmDevIce.ID.StartsWith(strDeviceIDCapture) == true)
+            if(mmDevice.ID.StartsWith(strDeviceIDCapture) == true)
             {
-                    strSub = mmDevIce.ID.Replace(strDeviceIDCapture, null);
+                    strSub = mmDevice.ID.Replace(strDeviceIDCapture, null);
                     strKey = @"SOFTWARE\Microsoft\Windows\CurrentVersion\MMDevices\Audio\Capture\" + strSub + @"\FxProperties";
                     nChainID = 0;
                     bStatus = false;

@@ -156,9 +156,9 @@ namespace RalreTra
             InitializeProperties(mmDevice);
         }
         
-        private void InitializeProperties(MMDevice mmDevIce)
+        private void InitializeProperties(MMDevice mmDevice)
         {
-			if (DetermineSBEExistance(mmDevIce))
+			if (DetermineSBEExistance(mmDevice))
 			{
 				TheBandExpanderAPOInterface = new BandExpanderAPOInterface();
 				if (TheBandExpanderAPOInterface.InitializeBandExpander() != -1)
@@ -201,9 +201,9 @@ namespace RalreTra
 		/// CLSID, stopping at the first hit. Capture devices clear both flags. IDs without the
 		/// prefix return false and leave both flags untouched.
 		/// </summary>
-		bool DetermineSBEExistance(MMDevice mmDevIce)
+		bool DetermineSBEExistance(MMDevice mmDevice)
 		{
-			if(mmDevIce.DataFlow == EDataFlow.eCapture)
+			if(mmDevice.DataFlow == EDataFlow.eCapture)
 			{
 				GFXExists = false;
 				LFXExists = false;
@@ -213,10 +213,10 @@ namespace RalreTra
 			bool retVal = false;
 			
 	        const string k = "{0.0.0.00000000}.";
-	        if (mmDevIce.ID.StartsWith(k))
+	        if (mmDevice.ID.StartsWith(k))
 	        {
 	            string foundCLSID;
-	            string theID = mmDevIce.ID.Replace(k, null);
+	            string theID = mmDevice.ID.Replace(k, null);
 	            
 	            string keyname = @"SOFTWARE\Microsoft\Windows\CurrentVersion\MMDevices\Audio\Render\" + theID + @"\FxProperties";
 	        

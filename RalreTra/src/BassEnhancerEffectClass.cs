@@ -232,9 +232,9 @@ namespace RalreTra
             InitializeProperties(mmDevice);
         }
 
-        private void InitializeProperties(MMDevice mmDevIce)
+        private void InitializeProperties(MMDevice mmDevice)
         {
-			if (DetermineCBEExistance(mmDevIce))
+			if (DetermineCBEExistance(mmDevice))
 			{
 				TheBassEnhancerAPOInterface = new BassEnhancerAPOInterface();
 				if (TheBassEnhancerAPOInterface.InitializeBassEnhancer() != -1)
@@ -303,9 +303,9 @@ namespace RalreTra
 		/// Capture devices clear both flags. Render devices whose ID lacks the prefix return false
 		/// without touching either flag.
 		/// </summary>
-		bool DetermineCBEExistance(MMDevice mmDevIce)
+		bool DetermineCBEExistance(MMDevice mmDevice)
 		{
-			if(mmDevIce.DataFlow == EDataFlow.eCapture)
+			if(mmDevice.DataFlow == EDataFlow.eCapture)
 			{
 				GFXExists = false;
 				LFXExists = false;
@@ -315,12 +315,12 @@ namespace RalreTra
 			bool retVal = false;
 			
 	        const string k = "{0.0.0.00000000}.";
-	        if (mmDevIce.ID.StartsWith(k))
+	        if (mmDevice.ID.StartsWith(k))
 	        {
 	            string foundCLSID;
 	            // Replace removes every occurrence of the prefix, not just the leading one. What
 	            // remains is used as the endpoint key name under Render.
-	            string theID = mmDevIce.ID.Replace(k, null);
+	            string theID = mmDevice.ID.Replace(k, null);
 	            
 	            string keyname = @"SOFTWARE\Microsoft\Windows\CurrentVersion\MMDevices\Audio\Render\" + theID + @"\FxProperties";
 	        

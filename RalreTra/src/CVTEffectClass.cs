@@ -221,9 +221,9 @@ namespace RalreTra
         /// entries or as its SYSFX premix CLSID. Exists is set true on success and false only for a
         /// capture device. Other failures leave Exists unchanged.
         /// </summary>
-        private bool DetermineCVTExistance(MMDevice mmDevIce)
+        private bool DetermineCVTExistance(MMDevice mmDevice)
         {
-            if (mmDevIce.DataFlow == EDataFlow.eCapture)
+            if (mmDevice.DataFlow == EDataFlow.eCapture)
             {
                 // Should never be passed an MMDevice for capture.  Need to have gone over this code once to think of a better
                 // way of handling the error.
@@ -235,13 +235,13 @@ namespace RalreTra
             // MMDevice.Id returns "{0.0.0.00000000}.aaa-bbb-ccc-ddd", and we use GUIDs that are missing the "{0.0.0.00000000}" prefix.
             // the MMDevice.ID is hacked here to remove the prefix so that it can be compared against GUIDs in the registry.        
             string MMID_Prefix = "{0.0.0.00000000}.";
-            bool hasPrefix = mmDevIce.ID.StartsWith(MMID_Prefix);
+            bool hasPrefix = mmDevice.ID.StartsWith(MMID_Prefix);
             if (hasPrefix == true)
             {
                 string tempReadValue;
                 // Example: "{0.0.0.00000000}.aaa-bbb-ccc-ddd" becomes "aaa-bbb-ccc-ddd". Replace
                 // removes every occurrence of the prefix, not only the leading one.
-                string GUID = mmDevIce.ID.Replace(MMID_Prefix, null);
+                string GUID = mmDevice.ID.Replace(MMID_Prefix, null);
                 string renderPath = "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\MMDevices\\Audio\\Render\\" + GUID + "\\FxProperties";
                 int chainId = 0;
                 // Without a chain ID the loop is skipped and only the premix value below is

@@ -217,8 +217,8 @@ namespace RalreTra
         /// Exists is set true only on a match and otherwise keeps its default false. The v2 chain
         /// layout is checked before the v1 layout, which holds a single CLSID.
         /// </summary>
-        private bool  DetermineCLEQExistance(MMDevice mmDevIce) {
-            if (EDataFlow.eCapture == mmDevIce.DataFlow) {
+        private bool  DetermineCLEQExistance(MMDevice mmDevice) {
+            if (EDataFlow.eCapture == mmDevice.DataFlow) {
                 // the EQ Effect doesn't support capture devices
                 this.Exists = false;
     		    return false;
@@ -240,9 +240,9 @@ namespace RalreTra
             // IDs without this prefix are not looked up and count as not installed. Removing the
             // prefix turns an ID such as "{0.0.0.00000000}.{id}" into "{id}", the device key under
             // MMDevices\Audio\Render. Replace removes every occurrence.
-            if (mmDevIce.ID.StartsWith(staticPrefix)) {
+            if (mmDevice.ID.StartsWith(staticPrefix)) {
                 string csFXCLSID_of_SYSFX_PREMIX_of_DEVICE;
-                string device = mmDevIce.ID.Replace(staticPrefix, null);
+                string device = mmDevice.ID.Replace(staticPrefix, null);
                 string fx_properties_key = "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\MMDevices\\Audio\\Render\\" + device + "\\FxProperties";
                 int chainID = 0;
                 bool ret = false;
