@@ -109,110 +109,110 @@ namespace LocalizeLanguage
                 // Both Arabic registry codes, 00002c01 and 00000401, give ar-JO. This matches the
                 // ar-SA to ar-JO rewrite in ConvIetfLanguageTag, so one table column serves both
                 // sources.
-                case "00002c01": // LCID-DEC=11265
+                case LanguageDefines.ar_JO: // LCID-DEC=11265
                     // .NET version 4.0 changed from  ar-SA to ar-JO
                     // Need to return ar-JO
                     ietfTagOut = "ar-JO";
                     break;
-                case "00000401":
+                case LanguageDefines.ar_SA:
                     ietfTagOut = "ar-JO";
                     break;
-                case "00000405":
+                case LanguageDefines.cs_CZ:
                     ietfTagOut = "cs-CZ";
                     break;
-                case "00000406":
+                case LanguageDefines.da_DK:
                     ietfTagOut = "da-DK";
                     break;
-                case "00000407":
+                case LanguageDefines.de_DE:
                     ietfTagOut = "de-DE";
                     break;
-                case "00000408":
+                case LanguageDefines.el_GR:
                     ietfTagOut = "el-GR";
                     break;
-                case "00000809":
+                case LanguageDefines.en_GB:
                     ietfTagOut = "en-GB";
                     break;
-                case "00001809":
+                case LanguageDefines.en_IE:
                     ietfTagOut = "en-IE";
                     break;
-                case "00000409":
+                case LanguageDefines.en_US:
                     ietfTagOut = "en-US";
                     break;
-                case "00000c0a":
+                case LanguageDefines.es_ES:
                     ietfTagOut = "es-ES";
                     break;
-                case "0000080a":
+                case LanguageDefines.es_MX:
                     ietfTagOut = "es-MX";
                     break;
-                case "0000040b":
+                case LanguageDefines.fi_FI:
                     ietfTagOut = "fi-FI";
                     break;
-                case "0000040c":
+                case LanguageDefines.fr_FR:
                     ietfTagOut = "fr-FR";
                     break;
-                case "0000040d":
+                case LanguageDefines.he_IL:
                     ietfTagOut = "he-IL";
                     break;
-                case "0000040e":
+                case LanguageDefines.hu_HU:
                     ietfTagOut = "hu-HU";
                     break;
-                case "00000410":
+                case LanguageDefines.it_IT:
                     ietfTagOut = "it-IT";
                     break;
-                case "00000411":
+                case LanguageDefines.ja_JP:
                     ietfTagOut = "ja-JP";
                     break;
-                case "00000412":
+                case LanguageDefines.ko_KR:
                     ietfTagOut = "ko-KR";
                     break;
-                case "00000427":
+                case LanguageDefines.lt_LT:
                     ietfTagOut = "lt-LT";
                     break;
-                case "00000413":
+                case LanguageDefines.nl_NL:
                     ietfTagOut = "nl-NL";
                     break;
                 // Both Norwegian codes give no-NO, and both Chinese Traditional codes give zh-TW.
                 // The table therefore needs only one column for each.
-                case "00000414":
+                case LanguageDefines.nb_NO:
                     ietfTagOut = "no-NO";
                     break;
-                case "00000814":
+                case LanguageDefines.no_NO:
                     ietfTagOut = "no-NO";
                     break;
-                case "00000415":
+                case LanguageDefines.pl_PL:
                     ietfTagOut = "pl-PL";
                     break;
-                case "00000416":
+                case LanguageDefines.pt_BR:
                     ietfTagOut = "pt-BR";
                     break;
-                case "00000816":
+                case LanguageDefines.pt_PT:
                     ietfTagOut = "pt-PT";
                     break;
-                case "00000419":
+                case LanguageDefines.ru_RU:
                     ietfTagOut = "ru-RU";
                     break;
-                case "0000041b":
+                case LanguageDefines.sk_SK:
                     ietfTagOut = "sk-SK";
                     break;
-                case "00000424":
+                case LanguageDefines.sl_SI:
                     ietfTagOut = "sl-SI";
                     break;
-                case "0000041d":
+                case LanguageDefines.sv_SE:
                     ietfTagOut = "sv-SE";
                     break;
-                case "0000041e":
+                case LanguageDefines.th_TH:
                     ietfTagOut = "th-TH";
                     break;
-                case "0000041f":
+                case LanguageDefines.tr_TR:
                     ietfTagOut = "tr-TR";
                     break;
-                case "00000804":
+                case LanguageDefines.zh_CN:
                     ietfTagOut = "zh-CN";
                     break;
-                case "00000404":
+                case LanguageDefines.zh_TW:
                     ietfTagOut = "zh-TW";
                     break;
-                case "00000c04":
+                case LanguageDefines.zh_HK:
                     ietfTagOut = "zh-TW";
                     break;
                 // Codes are compared as exact lowercase eight digit strings. "00000C0A" would miss
@@ -259,9 +259,7 @@ namespace LocalizeLanguage
             String sysLocaleRegValue = GetSystemLocaleRegCultureCode();
                     
             // convert to language culture format
-            String strCIName = ConvRegCultureCode(sysLocaleRegValue);
-
-            return strCIName;
+            return ConvRegCultureCode(sysLocaleRegValue);
         }
 
         /// <summary>
