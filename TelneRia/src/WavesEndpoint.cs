@@ -387,46 +387,47 @@ namespace TelneRia
                                 bool bWavesLevelerEnable,
                                 eWavesSubtypes wavesLevelerMode)
         {
-            // The enum is switched on as a raw int, so each case number below must match the value
-            // of an eWavesParams member. Unlisted values fall to the default case and do nothing.
+            // The command is switched on as a raw int, so the mic commands, which are
+            // eWavesMVPParams values, share the switch with the eWavesParams ones. Unlisted values
+            // fall to the default case and do nothing.
             int iCommand = (int)wavesCommand;
 
             switch (iCommand)
             {
-                case 103:
+                case (int)eWavesParams.PARAM_BASS_ON:
                     // Output and sound mode -1 address the current preset. The int value is sent
                     // to the engine as a double under its own parameter id, which differs from the
                     // command number.
                     WavesPreset_SetParameterTorritix(false, 6, iValue, -1, -1);
                     break;
 
-                case 105:
+                case (int)eWavesParams.PARAM_TREBLE_ON:
                     WavesPreset_SetParameterTorritix(false, 9, iValue, -1, -1);
                     break;
 
                 // Both commands write the same engine parameter, 13.
-                case 107:
-                case 116:
+                case (int)eWavesParams.PARAM_STEREO_ON:
+                case (int)eWavesParams.PARAM_MAXX_SPACE_ON:
                     WavesPreset_SetParameterTorritix(false, 13, iValue, -1, -1);
                     break;
 
-                case 110:
+                case (int)eWavesParams.PARAM_DIALOG_ON:
                     WavesPreset_SetParameterTorritix(false, 150, iValue, -1, -1);
                     break;
 
-                case 104:
+                case (int)eWavesParams.PARAM_BASS_LEVEL:
                     WavesPreset_SetParameterTorritix(false, 4, iValue, -1, -1);
                     break;
 
-                case 117:
+                case (int)eWavesParams.PARAM_BASS_BOOST_ON:
                     WavesPreset_SetParameterTorritix(false, 286, iValue, -1, -1);
                     break;
 
-                case 118:
+                case (int)eWavesParams.PARAM_MAXX_DIALOG_LEVEL:
                     WavesPreset_SetParameterTorritix(false, 151, iValue, -1, -1);
                     break;
 
-                case 115:
+                case (int)eWavesParams.PARAM_EQ_ON:
                     // This writes a plain parameter, not a preset parameter, on the DVR side-chain
                     // EQ handle. It goes through _gen, so it is a no-op when that handle is zero.
                     SetWavesParameter_gen((int)WavesLSEndpointType.WAVESEP_DVEQ, 39, iValue);
@@ -437,34 +438,34 @@ namespace TelneRia
                 //
                 // MAXX VOICE MIC PARAMS
                 //
-                case 1034:
+                case (int)eWavesMVPParams.MVAP_CNS_ENVIRONMENT_ACTIVE:
                     // For the mic commands, the command number is passed unchanged as the engine
                     // parameter id.
-                    WavesPreset_SetParameter_gen((int)WavesLSEndpointType.WAVESEP_DVRMVP, 1034,
+                    WavesPreset_SetParameter_gen((int)WavesLSEndpointType.WAVESEP_DVRMVP, (uint)eWavesMVPParams.MVAP_CNS_ENVIRONMENT_ACTIVE,
                         iValue, -1, -1);
 
                     break;
 
-                case 1005:
-                    WavesPreset_SetParameter_gen((int)WavesLSEndpointType.WAVESEP_DVRMVP, 1005,
+                case (int)eWavesMVPParams.MVAP_BEAMFORMING_ACTIVE:
+                    WavesPreset_SetParameter_gen((int)WavesLSEndpointType.WAVESEP_DVRMVP, (uint)eWavesMVPParams.MVAP_BEAMFORMING_ACTIVE,
                         iValue, -1, -1);
 
                     break;
 
-                case 1021:
-                    WavesPreset_SetParameter_gen((int)WavesLSEndpointType.WAVESEP_DVRMVP, 1021,
+                case (int)eWavesMVPParams.MVAP_CNS_THRESHOLD:
+                    WavesPreset_SetParameter_gen((int)WavesLSEndpointType.WAVESEP_DVRMVP, (uint)eWavesMVPParams.MVAP_CNS_THRESHOLD,
                         iValue, -1, -1);
 
                     break;
 
-                case 1003:
-                    WavesPreset_SetParameter_gen((int)WavesLSEndpointType.WAVESEP_DVRMVP, 1003,
+                case (int)eWavesMVPParams.MVAP_AEC_ACTIVE:
+                    WavesPreset_SetParameter_gen((int)WavesLSEndpointType.WAVESEP_DVRMVP, (uint)eWavesMVPParams.MVAP_AEC_ACTIVE,
                         iValue, -1, -1);
 
                     break;
 
-                case 1006:
-                    WavesPreset_SetParameter_gen((int)WavesLSEndpointType.WAVESEP_DVRMVP, 1006,
+                case (int)eWavesMVPParams.MVAP_DEESSER_ACTIVE:
+                    WavesPreset_SetParameter_gen((int)WavesLSEndpointType.WAVESEP_DVRMVP, (uint)eWavesMVPParams.MVAP_DEESSER_ACTIVE,
                         iValue, -1, -1);
 
                     break;
@@ -474,33 +475,33 @@ namespace TelneRia
                 //
                 // MAXAUDIO
                 //
-                case 102:
+                case (int)eWavesParams.PARAM_MAXXAUDIO_ON:
                     // This sends no parameter value. It only rewrites the MaxxAudio sub bits of
                     // the preset type across all output and sound modes.
                     UpdateSubPresets(true, bMaxxAudioEnable, bMaxxVolumeEnable, bWavesLevelerEnable, wavesLevelerMode);
                     break;
 
 
-                case 109:
+                case (int)eWavesParams.PARAM_VOLUME_ON:
                     WavesPreset_SetParameterTorritix(false, 20, iValue, -1, -1);
                     // After the parameter is set, the sub bits are rewritten for the current
                     // output mode only (-1), so the preset type follows the new flags.
                     UpdateSubPresets(false, bMaxxAudioEnable, bMaxxVolumeEnable, bWavesLevelerEnable, wavesLevelerMode);
                     break;
 
-                case 111:
+                case (int)eWavesParams.PARAM_LEVELER_ON:
                     WavesPreset_SetParameterTorritix(false, 153, iValue, -1, -1);
                     UpdateSubPresets(false, bMaxxAudioEnable, bMaxxVolumeEnable, bWavesLevelerEnable, wavesLevelerMode);
                     break;
 
-                case 112:
+                case (int)eWavesParams.PARAM_LEVELER_TYPE_NORMAL:
                     // This ignores iValue: command 112 always writes 0.0 and command 113 always
                     // writes 1.0 to parameter 26.
                     WavesPreset_SetParameterTorritix(false, 26, 0.0, -1, -1);
                     UpdateSubPresets(false, bMaxxAudioEnable, bMaxxVolumeEnable, bWavesLevelerEnable, wavesLevelerMode);
                     break;
 
-                case 113:
+                case (int)eWavesParams.PARAM_LEVELER_TYPE_MIDNIGHT:
                     WavesPreset_SetParameterTorritix(false, 26, 1.0, -1, -1);
                     UpdateSubPresets(false, bMaxxAudioEnable, bMaxxVolumeEnable, bWavesLevelerEnable, wavesLevelerMode);
                     break;
@@ -512,15 +513,15 @@ namespace TelneRia
                 //
                 // MVP
                 //
-                case 1000:
+                case (int)eWavesMVPParams.MVAP_MAIN_ACTIVE:
                     // This rewrites only the MVP sub bits, across all output modes, and sends no
                     // parameter value.
                     UpdateMVPSubPresets(true, bMAXXVoiceProMicEnable, bMAXXVoiceProMicBeamEnable, theMvpSubType);
                     break;
 
-                case 1063:
+                case (int)eWavesMVPParams.MVAP_BEAMFORMING_SELECT:
 
-                    WavesPreset_SetParameter_gen((int)WavesLSEndpointType.WAVESEP_DVRMVP, 1063,
+                    WavesPreset_SetParameter_gen((int)WavesLSEndpointType.WAVESEP_DVRMVP, (uint)eWavesMVPParams.MVAP_BEAMFORMING_SELECT,
                                 iValue, -1, -1);
 
                     // The MVP sub bits are refreshed for the current output mode after the
