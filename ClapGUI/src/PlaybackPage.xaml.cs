@@ -95,7 +95,7 @@ namespace ClapGUI
                                 // whether that entry has volume callbacks registered.
                                 int result = AudioEndpoints.IsInCollection(ref dev, ref AudioEndpointsCollection, out bIsRegVolCallbacks);
 
-                                if (dev.State == EDeviceState.eActive)
+                                if (dev.State == EDeviceState.DEVICE_STATE_ACTIVE)
                                 {
                                     if(result == -1) // Its a brand new device benig added for the first time.
                                     {
@@ -110,7 +110,7 @@ namespace ClapGUI
                                     }
                                     
                                 }
-                                else if (dev.State == EDeviceState.eNotPresent) 
+                                else if (dev.State == EDeviceState.DEVICE_STATE_NOTPRESENT) 
                                 {
                                     if (result != -1)
                                     {

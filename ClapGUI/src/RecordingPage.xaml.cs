@@ -172,7 +172,7 @@ namespace ClapGUI
                         // -1 means the device is not in the list; the out flag tells whether the
                         // listed entry has volume callbacks registered.
                         int idx = AudioEndpoints.IsInCollection(ref device, ref observableCapture, out bIsRegVolCallbacks);
-                        if (device.State == EDeviceState.Active)
+                        if (device.State == EDeviceState.DEVICE_STATE_ACTIVE)
                         {
                             if (idx == (-1))
                             {
@@ -192,7 +192,7 @@ namespace ClapGUI
                                 observableCapture.Add(audioEndpoint);
                             }
                         }
-                        else if (device.State == EDeviceState.NotPresent)
+                        else if (device.State == EDeviceState.DEVICE_STATE_NOTPRESENT)
                         {
                             if (idx != (-1))
                             {

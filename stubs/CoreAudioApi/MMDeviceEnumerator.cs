@@ -21,7 +21,7 @@ namespace CoreAudioApi
     }
 
     /// <summary>
-    /// Windows' values. The code spells the states three ways; the aliases share the values.
+    /// Windows' values.
     /// </summary>
     [Flags]
     public enum EDeviceState
@@ -29,11 +29,7 @@ namespace CoreAudioApi
         DEVICE_STATE_ACTIVE = 0x1,
         DEVICE_STATE_DISABLED = 0x2,
         DEVICE_STATE_NOTPRESENT = 0x4,
-        DEVICE_STATE_UNPLUGGED = 0x8,
-        eActive = DEVICE_STATE_ACTIVE,
-        eNotPresent = DEVICE_STATE_NOTPRESENT,
-        Active = DEVICE_STATE_ACTIVE,
-        NotPresent = DEVICE_STATE_NOTPRESENT
+        DEVICE_STATE_UNPLUGGED = 0x8
     }
 
     public class AudioDefaultDeviceChangedData
